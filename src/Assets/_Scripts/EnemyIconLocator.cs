@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class EnemyIconLocator : MonoBehaviour
+{
+    public IconTypes IconType;
+
+    public enum IconTypes
+    {
+        HealthBar,
+        RangedAttack
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EnableInBeta : MonoBehaviour {
+
+	void Awake() {
+
+	}
+}

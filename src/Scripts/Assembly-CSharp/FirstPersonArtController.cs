@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FirstPersonArtController : MonoBehaviour {
+	public Animator CharacterAnimator;
+    public Transform CameraSnapTarget;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LocatorCamera : MonoBehaviour {
+	public enum CameraTypes {
+		QTERegularMoves,
+		QTETapping,
+	}
+	
+	public CameraTypes CameraType;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OnTrackLight : OnTrack {
+    [Header("Light Control")]
+	private float OriginalIntensity;
+    private float Intensity;
+}
