@@ -56,7 +56,7 @@ public class UIObjectivesRewardList : MonoBehaviour
         //Check if there is a character reward attached to this goal which is locked(unlocked means no need to populate a reward)
         Player.Characters character;
         if (Goals.CurrentGoalGroup.GetUnlockCharacter(out character) &&
-            Unlockables.Characters.GetState(character) == Unlockables.States.IsLocked)
+            Unlockables.Characters.GetState(character) == Unlockables.States.Locked)
         {
             UIObjectivesRewardPanel panel = AddRewardPanel(RewardPanelPrefab, "ObjRewardPanel_Character");
             panel.Populate(character);
@@ -65,7 +65,7 @@ public class UIObjectivesRewardList : MonoBehaviour
         //Check if there is a weapon reward attached to this goal which is locked(unlocked means no need to populate a reward)
         Weapon.WeaponNames weapon;
         if (Goals.CurrentGoalGroup.GetUnlockWeapon(out weapon) &&
-            Unlockables.Weapons.GetState(weapon) == Unlockables.States.IsLocked)
+            Unlockables.Weapons.GetState(weapon) == Unlockables.States.Locked)
         {
             UIObjectivesRewardPanel panel = AddRewardPanel(RewardPanelPrefab, "ObjRewardPanel_Weapon");
             panel.Populate(weapon);
@@ -74,7 +74,7 @@ public class UIObjectivesRewardList : MonoBehaviour
         //Check if there is a level theme reward attached to this goal which is locked(unlocked means no need to populate a reward)
         LevelManager.Environments levelTheme;
         if (Goals.CurrentGoalGroup.GetUnlockEnvironment(out levelTheme) &&
-            Unlockables.Environments.GetState(levelTheme) == Unlockables.States.IsLocked)
+            Unlockables.Environments.GetState(levelTheme) == Unlockables.States.Locked)
         {
             UIObjectivesRewardPanel panel = AddRewardPanel(RewardPanelPrefab, "ObjRewardPanel_Environment");
             panel.Populate(levelTheme);

@@ -14,6 +14,8 @@ public class PlayerCamera : MonoBehaviour
 		TransitioningToNewSnapped
 	}
 
+	public enum CoverTypes { Vignette = 3 }
+
 	enum Views
 	{
 		FirstPerson,

@@ -4,6 +4,8 @@ using UnityEngine;
 [Serializable]
 [SelectionBase]
 public class SplineNetworkNode : MonoBehaviour {
+    public enum SideTypes { Left = 0, Right = 1 }
+
     public Kit kit;
 
     public SplineNetwork network;

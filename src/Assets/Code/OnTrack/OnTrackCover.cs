@@ -131,7 +131,7 @@ public class OnTrackCover : OnTrackInteract
     private void FocusCameraOnCoverPosition()
     {
         // snap focus on cover position, use fov for it (or reset back)
-        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetInCover);
+        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetInCover, false);
         PlayerCameraScript.SetNewSnapFOV(CurrentCoverPosition.CameraFOVOverride);
     }
 
@@ -155,13 +155,13 @@ public class OnTrackCover : OnTrackInteract
 
         switch (ApproachCameraType) {
             case ApproachCameraTypes.HangBack:
-                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningHangBack);
+                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningHangBack, false);
                 break;
             case ApproachCameraTypes.RotateLeft:
-                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningLeft);
+                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningLeft, false);
                 break;
             case ApproachCameraTypes.RotateRight:
-                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningRight);
+                PlayerCameraScript.SetTuning(GameSettings.Instance.CoverApproachCameraTuningRight, false);
                 break;
             default:
                 throw new UnityException("Unhandled Approach Camera Type " + ApproachCameraType);
@@ -292,13 +292,13 @@ public class OnTrackCover : OnTrackInteract
     {
         PlayerCameraScript.SnapToTargetFOV();
         PlayerCameraScript.SetTransitionDuration(GameSettings.Instance.CoverShootCameraTransitionDuration);
-        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetShooting);
+        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetShooting, false);
     }
     public void ChangeToCurrentDuckingCamera()
     {
         PlayerCameraScript.SnapToTargetFOV();
         PlayerCameraScript.SetTransitionDuration(GameSettings.Instance.CoverShootCameraTransitionDuration);
-        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetInCover);
+        PlayerCameraScript.SetSnapTargetTransform(CurrentCoverPosition.CameraTargetInCover, false);
     }
 
     public void SetLaneChangeCameraSpeeds()

@@ -22,7 +22,8 @@ public class OnTrackEnemy : OnTrack
 		FromLeft,
 		FromRight,
 		FromLeftSlide,
-		FromRightSlide
+		FromRightSlide,
+		Alive_FirstFrame
 	}
 	
 	public enum States
@@ -396,7 +397,7 @@ public class OnTrackEnemy : OnTrack
 					OnKilled();
 				}
 			}
-			if (Config.EnemyType == EnemyConfig.EnemyTypes.OnTrackLeft)
+			if (Config.EnemyType == EnemyConfig.EnemyTypes.Culebra)
 			{
 				AudioController.Play("E_Pain_Gun");
 				AudioController.Play("E_Knife_Impact");
@@ -629,7 +630,7 @@ public class OnTrackEnemy : OnTrack
 				pfxType = Player.AttackPFXTypes.Regular;
 			}
 			PlayerScript.SpawnAttackPFX(GetAttackPFXPos(dieState), pfxType);
-			Combo.instance.RegisterHit(criticalHit ? Combo.HitTypes.CriticalHit : Combo.HitTypes.Kill);
+			Combo.instance.RegisterHit(criticalHit ? Combo.HitTypes.CriticalHit : Combo.HitTypes.RegularKill);
 			SetState(dieState);
 			return true;
 		}
@@ -676,7 +677,7 @@ public class OnTrackEnemy : OnTrack
 		
 		GameStats.Add(GameStats.Ints.Kills, 1);
 		
-		if (Config.EnemyType == EnemyConfig.EnemyTypes.OnTrackLeft)
+		if (Config.EnemyType == EnemyConfig.EnemyTypes.Culebra)
 		{
 			AudioController.Play("Null");
 		}

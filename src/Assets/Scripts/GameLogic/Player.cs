@@ -1306,7 +1306,7 @@ public class Player : MonoBehaviour
 
 	public void FinishGesture(string gestureName, bool success)
 	{
-		if (GestureIndicator != null && GestureIndicator.IndicatorType == HUDGesturePopup.IndicatorTypes.UpperRight) {
+		if (GestureIndicator != null && GestureIndicator.IndicatorType == HUDGesturePopup.IndicatorTypes.Gesture) {
 			GestureIndicator.Anim.SetTrigger (gestureName + (success ? "_Success" : "_Fail"));
 			GestureIndicator.Anim.speed = 1.0f;
 		}
@@ -3554,7 +3554,7 @@ public class Player : MonoBehaviour
 		}
 
 		LevelContainer.Instance.UpdateRoomVisibility(FollowSplineScript.CurrentNode, false);
-		return (followRes == FollowSpline.FollowResults.UpToDate || followRes == FollowSpline.FollowResults.NodeChanged);
+		return (followRes == FollowSpline.FollowResults.SameNode || followRes == FollowSpline.FollowResults.NodeChanged);
 	}
 
 	private void UpdateGestureInput()

@@ -131,7 +131,7 @@ public class OnTrackQTE : OnTrackInteract
         for (int i = 0; i < cameraLocators.Length; i++)
         {
             LocatorCamera current = cameraLocators[i];
-            if (current.CameraType == LocatorCamera.CameraTypes.QTERegular)
+            if (current.CameraType == LocatorCamera.CameraTypes.QTERegularMoves)
             {
                 RegularMovesCameraTarget = current.transform;
                 RegularCameraTargetOriginalEulers = RegularMovesCameraTarget.localEulerAngles;

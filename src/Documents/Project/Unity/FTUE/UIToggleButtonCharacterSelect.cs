@@ -81,7 +81,7 @@ public class UIToggleButtonCharacterSelect : UIToggleButton {
 	public void Populate(Player.Characters character, CharacterInfo info) {
 		Character = character;
 		Info = info;
-		CharacterName.text = Player.Instance.GetCharacterName(Character, allCaps: true);
+		CharacterName.text = Player.Instance.GetCharacterName(Character, true).ToUpper();
 		PortraitImage.sprite = Info.PortraitImage;
 		BackgroundImage.sprite = Info.BackgroundImage;
 

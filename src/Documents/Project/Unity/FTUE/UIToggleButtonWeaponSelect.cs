@@ -57,7 +57,7 @@ public class UIToggleButtonWeaponSelect : UIToggleButton {
 		BarCritical.fillAmount = WeaponStats.GetUpgradeProgressCritical(WeaponName);
 
 		switch (weaponInfo.WeaponType) {
-		case Weapon.WeaponTypes.Gun:
+		case WeaponInfo.WeaponTypes.Ranged:
 			AmmoOrDurabilityText.text = "AMMO";
 			RateOrRangeText.text = "RATE";
 

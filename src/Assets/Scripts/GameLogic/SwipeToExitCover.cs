@@ -1,0 +1,33 @@
+using UnityEngine;
+
+// Indicator shown beside the player in cover, with one arrow for every direction the player may swipe to leave
+public class SwipeToExitCover : MonoBehaviour
+{
+	[SerializeField]
+	private GameObject ArrowLeft;
+	[SerializeField]
+	private GameObject ArrowRight;
+	[SerializeField]
+	private GameObject ArrowUp;
+
+	public void Show(bool canExitLeft, bool canExitRight, bool canExitUp)
+	{
+		gameObject.SetActive(true);
+		SetArrowActive(ArrowLeft, canExitLeft);
+		SetArrowActive(ArrowRight, canExitRight);
+		SetArrowActive(ArrowUp, canExitUp);
+	}
+
+	public void Hide()
+	{
+		gameObject.SetActive(false);
+	}
+
+	private void SetArrowActive(GameObject arrow, bool active)
+	{
+		if (arrow != null)
+		{
+			arrow.SetActive(active);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The armory screen
+public class UIArmoryController : MonoBehaviour
+{
+	public UIWeaponList WeaponList;
+}

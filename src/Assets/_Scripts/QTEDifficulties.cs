@@ -1,0 +1,6 @@
+public enum QTEDifficulties
+{
+	Easy,
+	Medium,
+	Hard
+}

@@ -1,0 +1,6 @@
+public enum QTEMoveTypes
+{
+	Regular,
+	Special,
+	Tapping
+}

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.Application: OpenURL prints the address, Quit asks the loop to end.
+using System;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static void OpenURL(string url)
+		{
+			Console.Out.WriteLine("Application.OpenURL: " + url);
+		}
+
+		public static void Quit()
+		{
+			Console.Out.WriteLine("Application.Quit");
+			Engine.QuitRequested = true;
+		}
+	}
+}
