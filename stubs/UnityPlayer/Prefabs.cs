@@ -224,4 +224,40 @@ public static class Prefabs
 			return go;
 		});
 	}
+
+	// One objective of the objectives list (UIObjectivesList.GoalPrefab), with its skip button
+	public static GameObject Goal()
+	{
+		return Get("UI_Objective", () =>
+		{
+			GameObject go = new GameObject("UI_Objective");
+			go.AddComponent<RectTransform>();
+			GoalHierarchy goal = Build.Add<GoalHierarchy>(go);
+			Build.Set(goal, "TextLabel", Scenes.Label(go, "Text", ""));
+			Build.Set(goal, "BarImage", Scenes.Img(go, "Bar"));
+			Build.Set(goal, "RemainingAmountLabel", Scenes.Label(go, "RemainingAmount", ""));
+			GameObject skip = Scenes.UI(go, "Skip");
+			Build.Set(goal, "SkipHierarchy", skip);
+			Button skipButton = Scenes.Button(skip, "Button_Skip", goal, "SkipButtonPressed", null, "SKIP");
+			Build.Set(goal, "SkipCostText", Scenes.Label(skipButton.gameObject, "Cost", ""));
+			Build.Set(goal, "CompleteHierarchy", Scenes.UI(go, "Complete", false));
+			Scenes.Label(go.transform.Find("Complete").gameObject, "CompleteText", "COMPLETE!");
+			return go;
+		});
+	}
+
+	// A reward of the objective set (UIObjectivesRewardList's prefabs)
+	public static GameObject RewardPanel(string name)
+	{
+		return Get(name, () =>
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<RectTransform>();
+			UIObjectivesRewardPanel panel = Build.Add<UIObjectivesRewardPanel>(go);
+			Build.Set(panel, "TitleLabel", Scenes.Label(go, "Title", ""));
+			Build.Set(panel, "DescriptionLabel", Scenes.Label(go, "Description", ""));
+			Build.Set(panel, "ForegroundImage", Scenes.Img(go, "Image"));
+			return go;
+		});
+	}
 }

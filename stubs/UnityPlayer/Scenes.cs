@@ -394,9 +394,21 @@ public static class Scenes
 				BackButton(panel, panelManager);
 				break;
 			}
+			case PanelID.Objectives:
+			{
+				LocLabel(panel, "Title", LocManager.Categories.Frontend, 5);
+				UIObjectivesList list = Build.Add<UIObjectivesList>(UI(panel, "ObjectivesList"));
+				Build.Set(list, "GoalPrefab", Prefabs.Goal());
+				GameObject rewards = UI(panel, "Rewards");
+				UIObjectivesRewardList rewardList = Build.Add<UIObjectivesRewardList>(rewards);
+				Build.Set(rewardList, "RewardPanelPrefab", Prefabs.RewardPanel("UI_ObjRewardPanel"));
+				Build.Set(rewardList, "RewardPanelPrefabCoins", Prefabs.RewardPanel("UI_ObjRewardPanelCoins"));
+				Build.Set(list, "RewardInfoScript", rewardList);
+				Build.Set(list, "DisableDuringAnimations", BackButton(panel, panelManager).gameObject);
+				break;
+			}
 			case PanelID.Armory:
 			case PanelID.Perks:
-			case PanelID.Objectives:
 			case PanelID.IAP:
 			case PanelID.Shop:
 			case PanelID.Statistics:
@@ -640,11 +652,12 @@ public static class Scenes
 		button.onClick.AddPersistentListener(panelManager, "NavigateTo", to);
 	}
 
-	static void BackButton(GameObject panel, PanelManager panelManager)
+	static Button BackButton(GameObject panel, PanelManager panelManager)
 	{
 		Button button = LocButton(panel, "Button_Back", 11);
 		button.onClick.AddPersistentListener(panelManager, "NavigateBack");
 		Build.Add<AndroidBackButton>(button.gameObject);
+		return button;
 	}
 
 	static Slider Slider(GameObject parent, string name, UnityEngine.Object target, string method)
