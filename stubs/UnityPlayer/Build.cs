@@ -137,7 +137,7 @@ public static class Build
 
 	static bool IsSerialized(FieldInfo info)
 	{
-		if (info.IsStatic || info.IsInitOnly || info.IsLiteral || info.IsNotSerialized)
+		if (info.IsStatic || info.IsInitOnly || info.IsLiteral || info.IsDefined(typeof(NonSerializedAttribute)))
 			return false;
 		return info.IsPublic || info.GetCustomAttribute<SerializeField>() != null;
 	}
@@ -146,7 +146,7 @@ public static class Build
 	{
 		return type.IsClass && !type.IsAbstract && type != typeof(string)
 			&& !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
-			&& type.Assembly != typeof(GameObject).Assembly && type.IsSerializable;
+			&& type.Assembly != typeof(GameObject).Assembly && type.IsDefined(typeof(SerializableAttribute), false);
 	}
 
 	static object DefaultFor(Type type)

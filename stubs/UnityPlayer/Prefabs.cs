@@ -33,7 +33,7 @@ public static class Prefabs
 			if (name.Equals(Weapon.GetWeaponPrefabFileNameInGame(w), StringComparison.OrdinalIgnoreCase))
 				return Get(name, () => WeaponInGame(name, w));
 		}
-		return null;
+		return Levels.Provide(name);
 	}
 
 	// A prefab asset (in no scene, never awake), made once.

@@ -136,7 +136,9 @@ public static class Scenes
 		DragToRotate drag = Build.Add<DragToRotate>(Build.Child(menuScene, "DragToRotate"));
 		drag.TransformToRotate = player.transform.Find("Art");
 
-		PanelManager panelManager = Build.Add<PanelManager>(Build.Root("PanelManager"));
+		// The screens shown when the scene starts (all panels are awake once, as in the scene file)
+		PanelManager panelManager = Build.Add<PanelManager>(Build.Root("PanelManager"),
+			"FirstScreens", new[] { PanelID.MainNav, PanelID.MenuScene, PanelID.Background, PanelID.Currency });
 
 		UIRoot = Build.Root("Canvas");
 		Build.Add<Canvas>(UIRoot);
@@ -171,9 +173,6 @@ public static class Scenes
 		panelManager.panels = panels;
 
 		uiManager.PopupWindow = Popup<PopupWindowUI>(UIRoot, "PopupWindow");
-
-		// The screens shown when the scene starts (all panels are awake once, as in the scene file)
-		Build.Add<StartScreens>(UIRoot).Screens = new[] { PanelID.MainNav, PanelID.MenuScene, PanelID.Background, PanelID.Currency };
 
 		Build.Activate();
 		if (SceneBuilt != null)
@@ -407,6 +406,19 @@ public static class Scenes
 				Build.Set(list, "DisableDuringAnimations", BackButton(panel, panelManager).gameObject);
 				break;
 			}
+			case PanelID.RateUs:
+			{
+				UIShouldShowRateUsPanel rate = Build.Add<UIShouldShowRateUsPanel>(panel);
+				UIOpenURL url = Build.Add<UIOpenURL>(panel);
+				Label(panel, "Message", "ENJOYING THE GAME? PLEASE RATE US!");
+				Button rateUs = Button(panel, "Button_RateUs", rate, "RateUsClick", null, "RATE US");
+				rateUs.onClick.AddPersistentListener(url, "OpenURLAndroidOnly", "https://play.google.com/store/apps/details?id=com.example.game");
+				rateUs.onClick.AddPersistentListener(url, "OpenUrliOSOnly", "http://itunes.apple.com/app/example-game/id0000000000");
+				rateUs.onClick.AddPersistentListener(rate, "DisableScreen");
+				Button(panel, "Button_NoRate", rate, "NoRateClick", null, "NO THANKS").onClick.AddPersistentListener(rate, "DisableScreen");
+				Button(panel, "Button_Later", rate, "DisableScreen", null, "LATER");
+				break;
+			}
 			case PanelID.Armory:
 			case PanelID.Perks:
 			case PanelID.IAP:
@@ -431,7 +443,7 @@ public static class Scenes
 		NavButton(panel, "Button_Armory", panelManager, PanelID.Armory, 3);
 		NavButton(panel, "Button_Perks", panelManager, PanelID.Perks, 4);
 		NavButton(panel, "Button_Objectives", panelManager, PanelID.Objectives, 5);
-		NavButton(panel, "Button_Shop", panelManager, PanelID.Shop, 6);
+		NavButton(panel, "Button_Shop", panelManager, PanelID.IAP, 6);
 		NavButton(panel, "Button_Settings", panelManager, PanelID.Settings, 7);
 		NavButton(panel, "Button_LevelSelect", panelManager, PanelID.LevelSelect, 8);
 		Build.Add<AndroidBackButtonQuit>(panel);
@@ -551,7 +563,11 @@ public static class Scenes
 			Build.Set(eor, "OneLinerText", Label(panel, "OneLiner", ""));
 			Build.Set(eor, "NewHighScoreHierarchy", UI(panel, "NewHighScore", false));
 			Label(panel.transform.Find("NewHighScore").gameObject, "NewHighScoreText", "NEW RECORD!");
-			Button(panel, "Button_Continue", eor, "ReturnToFrontend", null, "CONTINUE");
+			Button done = Button(panel, "Button_Continue", eor, "ReturnToFrontend", null, "CONTINUE");
+			// The goals' bars fill up to this run's progress before the player can go on
+			UIObjectivesList goals = Build.Add<UIObjectivesList>(UI(panel, "ObjectivesList"));
+			Build.Set(goals, "GoalPrefab", Prefabs.Goal());
+			Build.Set(goals, "DisableDuringAnimations", done.gameObject);
 		}
 		else
 		{
@@ -666,19 +682,5 @@ public static class Scenes
 		slider.SetValueWithoutNotify(1f);
 		slider.onValueChanged.AddPersistentListener(target, method);
 		return slider;
-	}
-}
-
-// Stand-in for what the game scene's panels do when it starts: every panel is awake once, then only the first
-// screens stay on (PanelManager keeps no start-up state of its own).
-public class StartScreens : MonoBehaviour
-{
-	public PanelID[] Screens = new PanelID[0];
-
-	void Start()
-	{
-		PanelManager.Instance.EnableOnlyScreen(Screens[0]);
-		for (int i = 1; i < Screens.Length; i++)
-			PanelManager.Instance.EnableScreen(Screens[i]);
 	}
 }

@@ -9,9 +9,9 @@ public class PanelManager : MonoBehaviour
 	// One panel per PanelID, in the order of the enum
 	public UIPanel[] panels;
 
-	// The screen shown when the scene starts
+	// The screens shown when the scene starts: the first one, then the others over it
 	[SerializeField]
-	private PanelID FirstScreen = PanelID.MainNav;
+	private PanelID[] FirstScreens = { PanelID.MainNav };
 
 	private PanelID CurrentScreen;
 	private List<PanelID> NavHistory = new List<PanelID>();
@@ -19,7 +19,16 @@ public class PanelManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-		CurrentScreen = FirstScreen;
+	}
+
+	// Every panel is awake by now; only the first screens stay on
+	void Start()
+	{
+		EnableOnlyScreen(FirstScreens[0]);
+		for (int i = 1; i < FirstScreens.Length; i++)
+		{
+			EnableScreen(FirstScreens[i]);
+		}
 	}
 
 	private UIPanel GetPanel(PanelID id)

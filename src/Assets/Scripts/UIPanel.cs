@@ -3,9 +3,17 @@ using UnityEngine;
 // One screen of the UI, owned by PanelManager
 public class UIPanel : MonoBehaviour
 {
+	// The first-time popup of this screen (None: it has none)
+	[SerializeField]
+	private FTUEManager.FTUEInfo FTUE;
+
 	public void EnablePanel()
 	{
 		gameObject.SetActive(true);
+		if (FTUE.FTUE != FTUEManager.FTUEs.None)
+		{
+			FTUEManager.PopupFTUEIfNecessary(FTUE);
+		}
 	}
 
 	public void DisablePanel()

@@ -9,12 +9,12 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			Console.Out.WriteLine("Application.OpenURL: " + url);
+			Debug.Log("Application.OpenURL: " + url);
 		}
 
 		public static void Quit()
 		{
-			Console.Out.WriteLine("Application.Quit");
+			Debug.Log("Application.Quit");
 			Engine.QuitRequested = true;
 		}
 	}

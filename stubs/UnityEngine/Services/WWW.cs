@@ -92,6 +92,7 @@ namespace UnityEngine
 		private long m_Total = -1;
 		private AssetBundle m_AssetBundle;
 		private bool m_AssetBundleLoaded;
+		private bool m_Logged;
 
 		public WWW(string url) : this(url, (string)null)
 		{
@@ -109,7 +110,8 @@ namespace UnityEngine
 			m_Bytes = cachedBytes;
 			m_Received = m_Total = cachedBytes.Length;
 			m_Task = Task.CompletedTask;
-			m_Done = true;
+			m_Done = m_Logged = true;
+			Debug.Log("WWW: " + url + " from the cache");
 		}
 
 		// Returns the cached file for (url, version) if there is one, else downloads it and keeps it in the cache.
@@ -140,6 +142,11 @@ namespace UnityEngine
 			{
 				if (!m_Done && WaitForDownloads)
 					m_Task.Wait();
+				if (m_Done && !m_Logged)
+				{
+					m_Logged = true;
+					Debug.Log("WWW: " + m_Url + (m_Error != null ? " failed: " + m_Error : " downloaded, " + bytes.Length + " bytes"));
+				}
 				return m_Done;
 			}
 		}

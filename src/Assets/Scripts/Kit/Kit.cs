@@ -1005,7 +1005,7 @@ public class Kit : MonoBehaviour
         GameObject nodeContainer = GetOrCreateContainer(Kit.SPLINE_NODE_CONTAINER_NAME);
         if (nodeContainer != null)
         {
-            SplineNetworkNode[] existingNodes = nodeContainer.GetComponentsInChildren<SplineNetworkNode>();
+            SplineNetworkNode[] existingNodes = nodeContainer.GetComponentsInChildren<SplineNetworkNode>(true);
             foreach (SplineNetworkNode node in existingNodes)
             {
                 if (node.IsStartNode() && node.prev != null)

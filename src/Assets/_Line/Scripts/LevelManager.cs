@@ -119,6 +119,12 @@ public class LevelManager : MonoBehaviour
 
     public void StartLevel(bool testLevel = false)
     {
+        if (!FTUEManager.IsTutorialFinished() && CurrentLevelInfo.LevelPrefabName != TutorialLevel)
+        {
+            LoadTutorialLevel();
+            return;
+        }
+
         DeleteLoadedLevel();
 
         // Instantiate the level

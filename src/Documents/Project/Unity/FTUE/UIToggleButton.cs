@@ -3,8 +3,8 @@ using UnityEngine;
 public class UIToggleButton : MonoBehaviour {
 
 	// Base of the front end's item buttons (levels, characters, weapons, perks).
-	// A press does what the item's unlock state allows: buy it early with an IAP when locked,
-	// unlock it when available, and select or deselect it when unlocked.
+	// A press does what the item's unlock state allows: buy it early when locked (with an IAP if it has an IAP
+	// price, else with coins), unlock it when available, and select or deselect it when unlocked.
 
 	[Header("State hierarchies (optional)")]
 	[SerializeField]
@@ -66,6 +66,8 @@ public class UIToggleButton : MonoBehaviour {
 		case Unlockables.States.Locked:
 			if (HasIAPEarlyUnlock()) {
 				IAPManager.BuyNonConsumable(GetIAPProductID(), IAPPurchaseSucceeded, IAPPurchaseFailed);
+			} else {
+				UnlockRequested();
 			}
 			break;
 		case Unlockables.States.Available:

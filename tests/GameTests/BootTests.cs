@@ -1,0 +1,53 @@
+// J1-J3, J31, J32: the start through the OTA download to the main menu, and the version gate and no-connection paths.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests
+{
+	[Fact]
+	public void DownloadsTheBundlesThenShowsTheMainMenu()
+	{
+		using (GameBoot game = new GameBoot().Boot())
+		{
+			Assert.Equal("Game", SceneManager.GetActiveScene().name);
+			Assert.True(game.Logged("/iOS/weapons downloaded"));
+			Assert.True(game.Logged("Upsight event OTA.Complete"));
+			Assert.Equal(1, PlayerPrefs.GetInt("OTALoaded_3"));
+			Assert.Equal(Unlockables.States.Unlocked, Unlockables.Characters.GetState(Player.Characters.Santanico));
+			string screen = Commands.Screen();
+			Assert.Contains("Panel_MainNav", screen);
+			Assert.Contains("CurrentEnvironmentName: WILDERNESS", screen);
+			Assert.Contains("Button_Play", screen);
+			Assert.NotNull(LocManager.Instance);
+
+			// A second start finds the bundles in the cache
+			game.Log.Clear();
+			Engine.Reset();
+			game.Boot();
+			Assert.Equal("Game", SceneManager.GetActiveScene().name);
+			Assert.True(game.Logged("/iOS/design from the cache"));
+		}
+	}
+
+	[Fact]
+	public void AnotherBinaryAsksForAnUpdateAndNoConnectionAsksForTheInternet()
+	{
+		using (GameBoot game = new GameBoot(true, Scenes.BinaryNumber + 1).Boot())
+		{
+			Assert.Equal("OTA", SceneManager.GetActiveScene().name);
+			Assert.Contains("UPDATE REQUIRED", Commands.Screen());
+			Assert.True(Commands.Click("Button_OK"));
+			Assert.True(game.Logged("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.game"));
+			Assert.True(Engine.QuitRequested);
+		}
+		using (GameBoot game = new GameBoot(false).Boot())
+		{
+			Assert.Equal("OTA", SceneManager.GetActiveScene().name);
+			Assert.Contains("INTERNET CONNECTION REQUIRED", Commands.Screen());
+			Assert.True(Commands.Click("Button_OK"));
+			Engine.Run(3f);
+			Assert.Contains("INTERNET CONNECTION REQUIRED", Commands.Screen());
+		}
+	}
+}

@@ -1,0 +1,64 @@
+// Boots the game as the player stand-in does, for one test: a fresh engine, PlayerPrefs and cache in a temp folder,
+// the OTA server stand-in, the "OTA" scene, then the game scene. PlayerPrefs may be set between new and Boot().
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public sealed class GameBoot : IDisposable
+{
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Path.GetRandomFileName());
+	public readonly List<string> Log = new List<string>();
+	public OtaServer Server;
+
+	public GameBoot(bool online = true, int binaryNumber = -1)
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(Folder);
+		PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.txt");
+		Caching.CachePath = Path.Combine(Folder, "Cache");
+		Debug.LogMessage += OnLog;
+		string url = "http://127.0.0.1:9";
+		if (online)
+		{
+			Server = OtaServer.Start(null, binaryNumber < 0 ? Scenes.BinaryNumber : binaryNumber, new[] { 1, 1, 1, 1 });
+			url = Server.Url;
+		}
+		Scenes.Register(url);
+	}
+
+	// Loads "OTA" and runs frames until the game scene has started (or, when it can't, for a few seconds).
+	public GameBoot Boot()
+	{
+		SceneManager.LoadScene("OTA");
+		for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Game"; i++)
+		{
+			Engine.Frame();
+			Thread.Sleep(1);
+		}
+		Engine.Run(1f);
+		return this;
+	}
+
+	public bool Logged(string text)
+	{
+		return Log.Exists(line => line.Contains(text));
+	}
+
+	void OnLog(string message, LogType type)
+	{
+		lock (Log)
+			Log.Add(type == LogType.Log ? message : type + ": " + message);
+	}
+
+	public void Dispose()
+	{
+		Debug.LogMessage -= OnLog;
+		Engine.Reset();
+		if (Server != null)
+			Server.Stop();
+		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+}
