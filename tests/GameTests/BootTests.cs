@@ -50,4 +50,15 @@ public class BootTests
 			Assert.Contains("INTERNET CONNECTION REQUIRED", Commands.Screen());
 		}
 	}
+
+	[Fact]
+	public void LabelsShowTheirLineInTheSavedLanguage()
+	{
+		using (GameBoot game = new GameBoot())
+		{
+			PlayerPrefs.SetInt("CurrentLanguage", 1);
+			game.Boot();
+			Assert.Contains("Button_Play/Text: JOUER", Commands.Screen());
+		}
+	}
 }
