@@ -6,7 +6,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
@@ -78,34 +77,16 @@ public class OtaServer
 			design[Path.GetFileNameWithoutExtension(file)] = File.ReadAllBytes(file);
 		bundles["design"] = Zip(design);
 
-		string[] characters = EnumNames("Player+Characters", "Freddie", "Seth", "Santanico", "Richie", "Kate", "Regulator");
-		string[] environments = EnumNames("LevelManager+Environments", "Temple", "Desert", "Warehouse", "Wilderness");
-		string[] weapons = EnumNames("Weapon+WeaponNames", "Dagger", "Stake", "Machete", "Katana", "Pistols", "Flintlocks",
-			"Crossbow", "Shotgun", "AssaultRifle", "GatlingGun", "Chainsaw", "Stakehammer").Where(w => w != "None").ToArray();
+		string[] characters = Enum.GetNames(typeof(Player.Characters));
+		string[] environments = Enum.GetNames(typeof(LevelManager.Environments));
+		var weapons = Enumerable.Range(0, (int)Weapon.WeaponNames.None).Select(w => Weapon.GetWeaponPrefabFileNameInGame((Weapon.WeaponNames)w));
 
 		var levels = File.ReadAllText(Path.Combine(designFolder, "Levels.csv")).Replace("\r\n", "\n").Split('\n')
 			.Skip(1).Where(line => line.Trim() != "").Select(line => line.Split(',')[0]);
 
 		bundles["characters"] = AssetList(characters.SelectMany(c => new[] { "CH_" + c + "_ThirdPerson", "CH_" + c + "_FirstPerson" }));
 		bundles["environments"] = AssetList(environments.Select(e => "PreGameScene_" + e).Concat(levels).Concat(new[] { TutorialLevel }));
-		bundles["weapons"] = AssetList(weapons.Select(WeaponPrefabName));
-	}
-
-	// The names of a game enum when the game's assembly is there, else the given list
-	private static string[] EnumNames(string typeName, params string[] fallback)
-	{
-		Type type = Type.GetType(typeName + ", Assembly-CSharp", false);
-		return type != null ? Enum.GetNames(type) : fallback;
-	}
-
-	// Weapon.GetWeaponPrefabFileNameInGame when the game's assembly is there, else its pattern
-	private static string WeaponPrefabName(string weapon)
-	{
-		Type type = Type.GetType("Weapon, Assembly-CSharp", false);
-		MethodInfo method = type == null ? null : type.GetMethod("GetWeaponPrefabFileNameInGame", BindingFlags.Public | BindingFlags.Static);
-		if (method == null)
-			return "WP_" + weapon + "_InGame";
-		return (string)method.Invoke(null, new object[] { Enum.Parse(type.GetNestedType("WeaponNames"), weapon) });
+		bundles["weapons"] = AssetList(weapons);
 	}
 
 	private static byte[] AssetList(IEnumerable<string> names)
