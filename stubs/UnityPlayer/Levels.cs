@@ -50,6 +50,16 @@ public static class Levels
 		{
 			Pattern("Pattern_Easy_ObstacleLeft", p => Obstacle(p, -1, 15f)),
 			Pattern("Pattern_Easy_ObstacleRight", p => Obstacle(p, 1, 15f)),
+			Pattern("Pattern_Easy_WeaponThenEnemy", p => { Combat.WeaponsAcross(p, 3f); Combat.Enemy(p, -1, 29f); }),
+			Pattern("Pattern_Easy_EnemyRunAtPlayer", p => Combat.Enemy<OnTrackEnemyRunAtPlayer>(p, 1, 29f)),
+			Pattern("Pattern_Easy_Coins", p => Combat.Coins(p, 0, 5f, 6)),
+			Pattern("Pattern_Easy_CoinsAndHealth", p => { Combat.Coins(p, -1, 5f, 6); Combat.Health(p, 0, 15f); }),
+			Pattern("Pattern_Easy_Crate", p => { Combat.Breakable(p, 1, 15f); Combat.Coins(p, 1, 18f, 3); }),
+			Pattern("Pattern_Easy_Car", p => { Combat.BounceUp(p, -1, 12f); Combat.Coins(p, 1, 5f, 6); }),
+			Interactions.DoorPattern("Pattern_Easy_Door"),
+			Interactions.BulletTimeJumpPattern("Pattern_Easy_BulletTimeJump"),
+			Interactions.CutscenePattern("Pattern_Easy_Cutscene"),
+			Interactions.CameraOffsetPattern("Pattern_Easy_ThirdPerson"),
 		};
 	}
 
@@ -59,6 +69,16 @@ public static class Levels
 		{
 			Pattern("Pattern_Medium_ObstaclesLeft", p => { Obstacle(p, -1, 10f); Obstacle(p, -1, 20f); }),
 			Pattern("Pattern_Medium_ObstaclesRight", p => { Obstacle(p, 1, 10f); Obstacle(p, 1, 20f); }),
+			Pattern("Pattern_Medium_PistolsThenEnemies", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Pistols); Combat.EnemyRow(p, 1, 20f, 3, 4f); }),
+			Pattern("Pattern_Medium_PistolsThenFlintlocks", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Pistols); Combat.WeaponsAcross(p, 15f, Weapon.WeaponNames.Flintlocks); }),
+			Pattern("Pattern_Medium_StakeThenShieldEnemy", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Stake); Combat.Enemy<OnTrackEnemy>(p, -1, 29f, 2f, true); }),
+			Pattern("Pattern_Medium_Platform", p => { Combat.Platform(p, 1, 8f); Combat.Coins(p, 1, 22f, 3); }),
+			Pattern("Pattern_Medium_Pit", p => { Combat.Coins(p, -1, 3f, 4); Combat.Pit(p, -1, 15f); }),
+			Pattern("Pattern_Medium_Stomper", p => { Combat.Coins(p, 1, 3f, 4); Combat.Stomper(p, 1, 15f); }),
+			Pattern("Pattern_Medium_Gate", p => Combat.Gate(p, -1, 20f)),
+			Pattern("Pattern_Medium_Ambush", p => { Combat.FallingSign(p, 2f); Combat.Tripwire(p, 6f, Combat.Ambusher(p, 1, 28f)); }),
+			Interactions.CoverPattern("Pattern_Medium_Cover", true),
+			Interactions.QTEPattern("Pattern_Medium_QTE"),
 		};
 	}
 
@@ -67,6 +87,11 @@ public static class Levels
 		return new List<GameObject>
 		{
 			Pattern("Pattern_Hard_ObstaclesSides", p => { Obstacle(p, -1, 10f); Obstacle(p, 1, 20f); }),
+			Pattern("Pattern_Hard_ChainsawThenEnemies", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Chainsaw); Combat.EnemyRow(p, 0, 18f, 2, 8f); }),
+			Pattern("Pattern_Hard_StakehammerThenEnemies", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Stakehammer); Combat.EnemyRow(p, 0, 18f, 2, 8f); }),
+			Pattern("Pattern_Hard_EnemiesMeetPlayer", p => { Combat.EnemyMeetingPlayer(p, -1, 25f); Combat.EnemyMeetingPlayer(p, 1, 29f); }),
+			Interactions.CoverPattern("Pattern_Hard_CoverAutoExit", false),
+			Interactions.QTEPattern("Pattern_Hard_QTE"),
 		};
 	}
 

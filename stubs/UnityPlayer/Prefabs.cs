@@ -78,6 +78,8 @@ public static class Prefabs
 		anim.AddClip("Idle", 1f);
 		anim.AddClip("WeaponStartup", 0.5f, WeaponEvents("StartupComplete", "UnarmedStartupComplete"));
 		anim.AddClip("WeaponFinished", 0.5f, WeaponEvents("FinishComplete", null));
+		Combat.CharacterClips(anim);
+		Interactions.PlayerClips(anim);
 		return anim;
 	}
 
@@ -184,6 +186,7 @@ public static class Prefabs
 			go.AddComponent<RectTransform>();
 			HUDGesturePopup popup = Build.Add<HUDGesturePopup>(go);
 			popup.Anim = Build.Add<Animator>(go);
+			Interactions.GestureIndicatorClips(popup);
 			return go;
 		});
 	}
@@ -196,10 +199,10 @@ public static class Prefabs
 			GameObject go = new GameObject("UI_LevelButton");
 			go.AddComponent<RectTransform>();
 			UIToggleButtonLevelSelect button = Build.Add<UIToggleButtonLevelSelect>(go);
-			Scenes.WireToggleButton(button);
 			Build.Set(button, "EventImage", Build.Add<Image>(Build.Child(go, "EventImage")));
 			Build.Set(button, "TitleText", Build.Add<Text>(Build.Child(go, "TitleText")));
 			Build.Set(button, "NewTag", Build.Child(go, "NewTag", false));
+			Scenes.WireToggleButton(button);
 			Build.Set(button, "CostText", Build.Add<Text>(Build.Child(go, "CostText")));
 			Build.Set(button, "ObjectiveSetUnlockText", Build.Add<Text>(Build.Child(go, "ObjectiveSetUnlockText")));
 			return go;
@@ -214,12 +217,14 @@ public static class Prefabs
 			GameObject go = new GameObject("UI_CharacterButton");
 			go.AddComponent<RectTransform>();
 			UIToggleButtonCharacterSelect button = Build.Add<UIToggleButtonCharacterSelect>(go);
-			Scenes.WireToggleButton(button);
 			Build.Set(button, "CharacterName", Build.Add<Text>(Build.Child(go, "CharacterName")));
 			Build.Set(button, "PortraitImage", Build.Add<Image>(Build.Child(go, "Portrait")));
 			Build.Set(button, "BackgroundImage", Build.Add<Image>(Build.Child(go, "Background")));
+			Scenes.WireToggleButton(button);
 			Build.Set(button, "CostText", Build.Add<Text>(Build.Child(go, "CostText")));
-			Build.Set(button, "IAPCostText", Build.Add<Text>(Build.Child(go, "IAPCostText")));
+			// The store's price, shown while locked; the placeholder asks the store for it (HasIAPEarlyUnlock)
+			GameObject locked = (GameObject)Build.Get(button, "LockedHierarchy");
+			Build.Set(button, "IAPCostText", Scenes.Label(locked, "IAPCostText", "$0.99"));
 			Build.Set(button, "ObjectivesUntilAvailableText", Build.Add<Text>(Build.Child(go, "ObjectivesUntilAvailableText")));
 			return go;
 		});
@@ -234,7 +239,7 @@ public static class Prefabs
 			go.AddComponent<RectTransform>();
 			GoalHierarchy goal = Build.Add<GoalHierarchy>(go);
 			Build.Set(goal, "TextLabel", Scenes.Label(go, "Text", ""));
-			Build.Set(goal, "BarImage", Scenes.Img(go, "Bar"));
+			Build.Set(goal, "BarImage", Scenes.Bar(go, "Bar"));
 			Build.Set(goal, "RemainingAmountLabel", Scenes.Label(go, "RemainingAmount", ""));
 			GameObject skip = Scenes.UI(go, "Skip");
 			Build.Set(goal, "SkipHierarchy", skip);
@@ -257,6 +262,51 @@ public static class Prefabs
 			Build.Set(panel, "TitleLabel", Scenes.Label(go, "Title", ""));
 			Build.Set(panel, "DescriptionLabel", Scenes.Label(go, "Description", ""));
 			Build.Set(panel, "ForegroundImage", Scenes.Img(go, "Image"));
+			return go;
+		});
+	}
+
+	// A weapon of the armory (UIWeaponList.WeaponButtonPrefab): name, description, stat bars and prices; saved inactive
+	// (the list turns each copy on once it knows its weapon)
+	public static GameObject WeaponButton()
+	{
+		return Get("UI_WeaponButton", () =>
+		{
+			GameObject go = new GameObject("UI_WeaponButton");
+			go.AddComponent<RectTransform>();
+			UIToggleButtonWeaponSelect button = Build.Add<UIToggleButtonWeaponSelect>(go);
+			Build.Set(button, "WeaponNameText", Scenes.Label(go, "WeaponName", ""));
+			Build.Set(button, "WeaponDescriptionText", Scenes.Label(go, "Description", ""));
+			Build.Set(button, "WeaponImage", Scenes.Img(go, "Image"));
+			Scenes.Label(go, "DamageLabel", "DAMAGE");
+			Build.Set(button, "BarDamage", Scenes.Bar(go, "BarDamage"));
+			Build.Set(button, "AmmoOrDurabilityText", Scenes.Label(go, "AmmoOrDurability", ""));
+			Build.Set(button, "BarAmmoOrDurability", Scenes.Bar(go, "BarAmmoOrDurability"));
+			Build.Set(button, "RateOrRangeText", Scenes.Label(go, "RateOrRange", ""));
+			Build.Set(button, "BarRateOrRange", Scenes.Bar(go, "BarRateOrRange"));
+			Scenes.Label(go, "CriticalLabel", "CRITICAL");
+			Build.Set(button, "BarCritical", Scenes.Bar(go, "BarCritical"));
+			Scenes.WireToggleButton(button);
+			Build.Set(button, "CostText", Scenes.Label(go, "CostText", ""));
+			Build.Set(button, "IAPCostText", Scenes.Label(go, "IAPCostText", ""));
+			Build.Set(button, "ObjectivesUntilAvailableText", Scenes.Label(go, "ObjectivesUntilAvailableText", ""));
+			go.SetActive(false);
+			return go;
+		});
+	}
+
+	// A product of the shop (UIIAPController.ProductButtonPrefab): a Button with the Texts ItemName, Description, Price
+	public static GameObject ProductButton()
+	{
+		return Get("UI_ProductButton", () =>
+		{
+			GameObject go = new GameObject("UI_ProductButton");
+			go.AddComponent<RectTransform>();
+			Build.Add<Image>(go);
+			Build.Add<Button>(go);
+			Scenes.Label(go, "ItemName", "");
+			Scenes.Label(go, "Description", "");
+			Scenes.Label(go, "Price", "");
 			return go;
 		});
 	}

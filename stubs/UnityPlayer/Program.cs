@@ -58,6 +58,8 @@ public static class Program
 				if (!Commands.Run(line))
 					break;
 			}
+			// Like Unity, the player writes PlayerPrefs to disk when the application quits
+			PlayerPrefs.Save();
 		}
 		finally
 		{
@@ -252,7 +254,8 @@ public static class Commands
 		Engine.Frame();
 	}
 
-	// What the screen shows: the active panels, the text of every active UI Text and the buttons that can be clicked.
+	// What the screen shows: the active panels, the text of every active UI Text, the fill of every active filled Image
+	// (a bar) and the buttons that can be clicked.
 	public static string Screen()
 	{
 		StringBuilder text = new StringBuilder();
@@ -281,11 +284,23 @@ public static class Commands
 		}
 		text.AppendLine("--- screen (" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s) ---");
 		text.AppendLine("panels: " + string.Join(", ", panels));
-		foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>())
+		foreach (Graphic graphic in UnityEngine.Object.FindObjectsOfType<Graphic>())
 		{
-			if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+			if (!graphic.enabled || !graphic.gameObject.activeInHierarchy)
+				continue;
+			Text label = graphic as Text;
+			Image bar = graphic as Image;
+			if (label != null && !string.IsNullOrEmpty(label.text))
 				text.AppendLine("  " + PathOf(label.transform) + ": " + label.text.Replace("\n", " / "));
+			else if (bar != null && bar.type == Image.Type.Filled)
+				text.AppendLine("  " + PathOf(bar.transform) + ": bar " + bar.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 		}
+		// During a run: the distance and coins of this run (GameStats), which the HUD has no text for
+		if (HUD.Instance != null && HUD.Instance.gameObject.activeInHierarchy)
+			text.AppendLine("run: distance " + GameStats.GetThisRun(GameStats.Floats.DistanceRun).ToString("0", CultureInfo.InvariantCulture)
+				+ " m, coins " + GameStats.GetThisRun(GameStats.Ints.CoinsCollected));
+		Interactions.Screen(text);
+		Combat.Screen(text);
 		List<Button> active = ActiveButtons();
 		List<string> buttons = new List<string>();
 		foreach (Button button in active)

@@ -85,7 +85,7 @@ public static class Scenes
 		GameObject audio = Build.Root("AudioController");
 		AudioController audioController = Build.Add<AudioController>(audio);
 		List<AudioCategory> categories = new List<AudioCategory>();
-		foreach (string name in new[] { "MUSIC", "MusicMenu", "PLAYER", "Player", "Weapon", "SFX", "FX" })
+		foreach (string name in new[] { "MUSIC", "MusicMenu", "PLAYER", "Player", "Weapon", "SFX", "FX", "Footstep" })
 			categories.Add(new AudioCategory { Name = name, Volume = 1f });
 		audioController.AudioCategories = categories.ToArray();
 
@@ -226,6 +226,7 @@ public static class Scenes
 			info.Description = "THE " + Weapon.GetName(weapon);
 			info.Icon = NamedSprite("Icon_" + weapon);
 			info.LargeImage = NamedSprite("Image_" + weapon);
+			info.OnTrackPickupArt = Combat.WeaponPickupArt(weapon);
 			string field = weapon == Weapon.WeaponNames.Flintlocks ? "WeaponInfoFlintlock" : "WeaponInfo" + weapon;
 			Build.Set(settings, field, info);
 		}
@@ -233,6 +234,8 @@ public static class Scenes
 		Build.Set(settings, "EnemyHardHealthCurve", linear);
 		Build.Set(settings, "EnemyHardDamageCurve", linear);
 		settings.CameraSlideAnimCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		settings.EnemyMeleeColliderPrefab = Combat.EnemyMeleeCollider();
+		Interactions.WireGameSettings(settings);
 	}
 
 	public static Sprite NamedSprite(string name)
@@ -358,10 +361,22 @@ public static class Scenes
 			case PanelID.EORTutorial:
 				uiManager.EORControllerTutorial = FillEOR(panel, "On", true);
 				break;
+			case PanelID.Pause:
+			{
+				LocLabel(panel, "Title", LocManager.Categories.HUD, 1);
+				Button resume = Button(panel, "Button_Resume", panelManager, "DisableScreen", PanelID.Pause);
+				resume.onClick.AddPersistentListener(UIRoot.transform.Find(PanelName(PanelID.HUD)).GetComponent<HUD>(), "ShowGetReady");
+				LocLabel(resume.gameObject, "Text", LocManager.Categories.HUD, 2);
+				Build.Add<AndroidBackButton>(resume.gameObject);
+				// Quit: saves and reloads the game scene, which starts at the main menu
+				Button quit = Button(panel, "Button_Quit", Build.Add<ReloadCurrentScene>(panel), "ReloadScene");
+				LocLabel(quit.gameObject, "Text", LocManager.Categories.HUD, 3);
+				break;
+			}
 			case PanelID.Revive:
 			{
 				UIReviveController revive = Build.Add<UIReviveController>(panel);
-				Build.Set(revive, "TimerFillImage", Img(panel, "TimerFill"));
+				Build.Set(revive, "TimerFillImage", Bar(panel, "TimerFill"));
 				Build.Set(revive, "TimerNumberText", Label(panel, "TimerNumber", "5"));
 				Button cash = Button(panel, "Button_ReviveCash", revive, "CashButtonPressed");
 				Build.Set(revive, "ButtonReviveCash", cash);
@@ -420,8 +435,34 @@ public static class Scenes
 				break;
 			}
 			case PanelID.Armory:
+			{
+				LocLabel(panel, "Title", LocManager.Categories.Frontend, 3);
+				UIArmoryController armory = Build.Add<UIArmoryController>(panel);
+				armory.WeaponList = Build.Add<UIWeaponList>(UI(panel, "WeaponList"));
+				Build.Set(armory.WeaponList, "WeaponButtonPrefab", Prefabs.WeaponButton());
+				uiManager.ArmoryController = armory;
+				SetFTUE(panel, FTUEManager.FTUEs.Armory, "THE ARMORY", "SEE WHAT EACH WEAPON CAN DO, AND WHAT IT COSTS TO UNLOCK OR UPGRADE IT.");
+				BackButton(panel, panelManager);
+				break;
+			}
 			case PanelID.Perks:
+				FillPerks(panel, panelManager);
+				break;
 			case PanelID.IAP:
+			{
+				LocLabel(panel, "Title", LocManager.Categories.Frontend, 6);
+				UIIAPController shop = Build.Add<UIIAPController>(UI(panel, "Products"));
+				Build.Set(shop, "ProductButtonPrefab", Prefabs.ProductButton());
+				uiManager.IAPController = shop;
+				// The ad button: its first child shows while an ad is ready
+				GameObject ad = UI(panel, "Button_WatchAd");
+				Img(ad);
+				Build.Add<Button>(ad);
+				Label(UI(ad, "AdReady"), "Text", "WATCH AN AD FOR BLOOD MONEY");
+				Build.Add<UIWatchAdForCoins>(ad, "coinTextObject", Label(ad, "Reward", ""));
+				BackButton(panel, panelManager);
+				break;
+			}
 			case PanelID.Shop:
 			case PanelID.Statistics:
 			case PanelID.Credits:
@@ -430,8 +471,48 @@ public static class Scenes
 		}
 	}
 
+	static void FillPerks(GameObject panel, PanelManager panelManager)
+	{
+		LocLabel(panel, "Title", LocManager.Categories.Frontend, 4);
+		GameObject total = UI(panel, "Total");
+		Label(total, "TotalLabel", "SPENT");
+		SimpleTotalCounter counter = Build.Add<SimpleTotalCounter>(total, "TotalText", Label(total, "TotalText", "0"));
+		UIToggleButtonPerk anyPerk = null;
+		foreach (Perks.Types type in Enum.GetValues(typeof(Perks.Types)))
+		{
+			GameObject go = UI(panel, "Perk_" + type);
+			Img(go);
+			UIToggleButtonPerk perk = Build.Add<UIToggleButtonPerk>(go, "PerkType", type, "TotalCounter", counter);
+			Label(go, "Name", type == Perks.Types.StartWithWeapon ? "START WITH A WEAPON" : type == Perks.Types.DoubleAmmo ? "DOUBLE AMMO"
+				: type == Perks.Types.DoubleCash ? "DOUBLE CASH" : "SHIELD");
+			WireToggleButton(perk);
+			GameObject cost = UI(go, "Cost");
+			Build.Set(perk, "CostHierarchy", cost);
+			Build.Set(perk, "CostLabel", Label(cost, "CostText", ""));
+			Build.Set(perk, "FreeLabel", LocLabel(go, "FreeLabel", LocManager.Categories.Frontend, 16).gameObject);
+			Build.Set(perk, "DailyPerkOverlay", UI(go, "DailyPerkOverlay"));
+			anyPerk = perk;
+		}
+		SetFTUE(panel, FTUEManager.FTUEs.Perks, "PERKS", "BUY SURVIVAL GEAR FOR YOUR NEXT RUN. ONE PERK IS FREE EVERY DAY!");
+		BackButton(panel, panelManager);
+
+		// Starting a run uses up the daily perk if it was chosen
+		Button play = UIRoot.transform.Find(PanelName(PanelID.MainNav) + "/Button_Play").GetComponent<Button>();
+		play.onClick.AddPersistentListener(anyPerk, "SaveDailyPerkChoice");
+	}
+
+	// A screen's first-time popup (UIPanel.FTUE)
+	static void SetFTUE(GameObject panel, FTUEManager.FTUEs ftue, string title, string message)
+	{
+		FTUEManager.FTUEInfo info = new FTUEManager.FTUEInfo();
+		info.FTUE = ftue;
+		info.PopupMessage = new PopupMessageBase.PopupInfo(title, null, message, "OK", PopupMessageBase.Containers.Default);
+		Build.Set(panel.GetComponent<UIPanel>(), "FTUE", info);
+	}
+
 	static void FillMainNav(GameObject panel, PanelManager panelManager)
 	{
+		SetFTUE(panel, FTUEManager.FTUEs.MainNav, "WELCOME!", "PICK A CHARACTER, A WEAPON AND A PLACE, THEN RUN FROM DUSK TILL DAWN!");
 		UIMainNavPopulator populator = Build.Add<UIMainNavPopulator>(panel);
 		Build.Set(populator, "CurrentCharacterName", Label(panel, "CurrentCharacterName", ""));
 		Build.Set(populator, "CurrentCharacterPortrait", Img(panel, "CurrentCharacterPortrait"));
@@ -463,7 +544,7 @@ public static class Scenes
 		Label(getReady, "GetReadyText", "GET READY");
 		Build.Set(hud, "GetReadyScript", Build.Add<HUDGetReady>(getReady));
 		GameObject pause = UI(main, "PauseButton");
-		Button(pause, "Button_Pause", panelManager, "EnableScreen", PanelID.Pause);
+		Button(pause, "Button_Pause", panelManager, "EnableScreen", PanelID.Pause).onClick.AddPersistentListener(getReady.GetComponent<PauseNotifier>(), "Pause");
 		Build.Set(hud, "PauseButtonHierarchy", pause);
 
 		Build.Set(hud, "RangeAttackIndicatorPrefab", Indicator<HUDIndicatorIcon>("HUD_RangeAttackIndicator"));
@@ -524,7 +605,7 @@ public static class Scenes
 	{
 		GameObject go = UI(parent, name);
 		HUDHealthBar bar = Build.Add<HUDHealthBar>(go);
-		Build.Set(bar, "bar", Img(go, "Bar"));
+		Build.Set(bar, "bar", Bar(go, "Bar"));
 		Build.Set(bar, "healthBarAnimator", Build.Add<Animator>(go));
 		Build.Set(bar, "shieldHierarchy", UI(go, "Shield", false));
 		return bar;
@@ -602,10 +683,14 @@ public static class Scenes
 	{
 		Button button = Build.Add<Button>(toggle.gameObject);
 		button.onClick.AddPersistentListener(toggle, "ButtonPressed");
-		Build.Set(toggle, "LockedHierarchy", UI(toggle.gameObject, "Locked", false));
+		GameObject locked = UI(toggle.gameObject, "Locked", false);
+		Label(locked, "Text", "LOCKED");
+		Build.Set(toggle, "LockedHierarchy", locked);
 		Build.Set(toggle, "AvailableHierarchy", UI(toggle.gameObject, "Available", false));
 		Build.Set(toggle, "UnlockedHierarchy", UI(toggle.gameObject, "Unlocked", false));
-		Build.Set(toggle, "SelectedHierarchy", UI(toggle.gameObject, "Selected", false));
+		GameObject selected = UI(toggle.gameObject, "Selected", false);
+		Label(selected, "Text", "SELECTED");
+		Build.Set(toggle, "SelectedHierarchy", selected);
 	}
 
 	// ---------------------------------------------------------------- UI pieces
@@ -636,6 +721,14 @@ public static class Scenes
 	public static Image Img(GameObject parent, string name)
 	{
 		return Build.Add<Image>(UI(parent, name));
+	}
+
+	// A filled Image: a bar that shows its fillAmount
+	public static Image Bar(GameObject parent, string name)
+	{
+		Image bar = Img(parent, name);
+		bar.type = Image.Type.Filled;
+		return bar;
 	}
 
 	static Image Img(GameObject go)

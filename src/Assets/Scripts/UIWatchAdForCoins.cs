@@ -36,6 +36,8 @@ public class UIWatchAdForCoins : MonoBehaviour
     {
         GetComponent<Button>().onClick.RemoveAllListeners();
         GetComponent<Button>().onClick.AddListener(PlayAd);
+        GetComponent<Button>().interactable = true;
+        transform.GetChild(0).gameObject.SetActive(true);
     }
 
     void DisableButtonOnAdNotReady()

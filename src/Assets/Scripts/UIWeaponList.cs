@@ -49,6 +49,8 @@ public class UIWeaponList : MonoBehaviour
 		{
 			WeaponButtons[i].Populate((Weapon.WeaponNames)i, this);
 			WeaponButtons[i].SetInitialState();
+			// The prefab is kept inactive, so the button's OnEnable runs once it knows its weapon
+			WeaponButtons[i].gameObject.SetActive(true);
 		}
 	}
 }

@@ -22,7 +22,7 @@ public class ObjectWithPrefab : MonoBehaviour {
 		this.ChildPrefab.transform.parent = parentTrans;
 
 		// copy transform data
-		Transform onTrackTransform = OnTrackPrefab.transform;
+		Transform onTrackTransform = artPrefab.transform;
         this.ChildPrefab.transform.localPosition = onTrackTransform.localPosition;
         this.ChildPrefab.transform.localEulerAngles = onTrackTransform.localEulerAngles;
         this.ChildPrefab.transform.localScale = onTrackTransform.localScale;

@@ -41,18 +41,33 @@ namespace UnityEngine
 		}
 	}
 
+	public enum AnimatorUpdateMode
+	{
+		Normal,
+		AnimatePhysics,
+		UnscaledTime
+	}
+
 	public class Animator : Behaviour
 	{
 		// A placeholder clip: a state or trigger name, a length in seconds, and the animation events sent when it has played.
+		// A transition clip (from set) plays instead when the state starts while from is the current state. A curve drives
+		// a float parameter linearly from curveStart to curveEnd over the clip, as an animated Animator parameter does.
 		[Serializable]
 		public class PlaceholderClip
 		{
 			public string name;
 			public float length;
 			public string[] events;
+			public string from;
+			public string curve;
+			public float curveStart;
+			public float curveEnd;
+			public bool holdsTriggers;
 		}
 
 		[SerializeField] internal List<PlaceholderClip> m_Clips = new List<PlaceholderClip>();
+		[SerializeField] internal AnimatorUpdateMode m_UpdateMode;
 
 		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
@@ -63,21 +78,46 @@ namespace UnityEngine
 		private float m_StateLength;
 		private float m_StateTime;
 		private string[] m_StateEvents = new string[0];
+		private PlaceholderClip m_StateClip;
 		private bool m_EventsSent = true;
+		private string m_HeldTrigger;
 
 		// The state playing now (null before any Play/SetTrigger).
 		public string CurrentState { get; private set; }
 
 		public void AddClip(string name, float length, params string[] events)
 		{
-			m_Clips.RemoveAll(c => c.name == name);
+			m_Clips.RemoveAll(c => c.name == name && string.IsNullOrEmpty(c.from));
 			m_Clips.Add(new PlaceholderClip { name = name, length = length, events = events ?? new string[0] });
+		}
+
+		// The clip played when the state name starts while the state from is playing (a transition of its own)
+		public void AddTransitionClip(string from, string name, float length, params string[] events)
+		{
+			m_Clips.RemoveAll(c => c.name == name && c.from == from);
+			m_Clips.Add(new PlaceholderClip { name = name, length = length, events = events ?? new string[0], from = from });
+		}
+
+		// Makes the clip named name drive the float parameter from start to end over its length
+		public void AddCurve(string name, string parameter, float start, float end)
+		{
+			PlaceholderClip clip = m_Clips.Find(c => c.name == name && string.IsNullOrEmpty(c.from));
+			clip.curve = parameter;
+			clip.curveStart = start;
+			clip.curveEnd = end;
 		}
 
 		public float speed
 		{
 			get { return m_Speed; }
 			set { m_Speed = value; }
+		}
+
+		// UnscaledTime: the clips play in real time, whatever Time.timeScale is (UI animators in slow motion)
+		public AnimatorUpdateMode updateMode
+		{
+			get { return m_UpdateMode; }
+			set { m_UpdateMode = value; }
 		}
 
 		public bool isInitialized
@@ -92,8 +132,23 @@ namespace UnityEngine
 			StartState(stateName, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 
+		// Triggers set while the clip named name plays wait until it has played (a Unity state left only at its exit time)
+		public void HoldTriggers(string name)
+		{
+			foreach (PlaceholderClip clip in m_Clips)
+			{
+				if (clip.name == name)
+					clip.holdsTriggers = true;
+			}
+		}
+
 		public void SetTrigger(string name)
 		{
+			if (m_StateClip != null && m_StateClip.holdsTriggers && !m_EventsSent)
+			{
+				m_HeldTrigger = name;
+				return;
+			}
 			m_Triggers.Add(name);
 			StartState(name, 0f);
 			m_Triggers.Remove(name);
@@ -101,6 +156,8 @@ namespace UnityEngine
 
 		public void ResetTrigger(string name)
 		{
+			if (m_HeldTrigger == name)
+				m_HeldTrigger = null;
 			m_Triggers.Remove(name);
 		}
 
@@ -162,31 +219,42 @@ namespace UnityEngine
 
 		internal override void EngineUpdate()
 		{
-			Advance(Time.deltaTime * m_Speed);
+			Advance((m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * m_Speed);
 		}
 
 		private void StartState(string stateName, float normalizedTime)
 		{
-			PlaceholderClip clip = FindClip(stateName);
+			PlaceholderClip clip = m_Clips.Find(c => c.name == stateName && !string.IsNullOrEmpty(c.from) && c.from == CurrentState) ?? FindClip(stateName);
 			CurrentState = stateName;
+			m_StateClip = clip;
+			m_HeldTrigger = null;
 			m_StateLength = clip != null ? clip.length : 1f;
 			m_StateEvents = clip != null && clip.events != null ? clip.events : new string[0];
 			m_StateTime = normalizedTime * m_StateLength;
 			m_EventsSent = normalizedTime >= 1f;
+			UpdateCurve();
 		}
 
 		private PlaceholderClip FindClip(string stateName)
 		{
 			if (stateName == null)
 				return null;
-			PlaceholderClip clip = m_Clips.Find(c => c.name == stateName);
+			PlaceholderClip clip = m_Clips.Find(c => c.name == stateName && string.IsNullOrEmpty(c.from));
 			int dot = stateName.LastIndexOf('.');
 			if (clip == null && dot >= 0)
 			{
 				string shortName = stateName.Substring(dot + 1);
-				clip = m_Clips.Find(c => c.name == shortName);
+				clip = m_Clips.Find(c => c.name == shortName && string.IsNullOrEmpty(c.from));
 			}
 			return clip;
+		}
+
+		private void UpdateCurve()
+		{
+			if (m_StateClip == null || string.IsNullOrEmpty(m_StateClip.curve))
+				return;
+			float t = m_StateLength > 0f ? Mathf.Clamp01(m_StateTime / m_StateLength) : 1f;
+			m_Floats[m_StateClip.curve] = m_StateClip.curveStart + (m_StateClip.curveEnd - m_StateClip.curveStart) * t;
 		}
 
 		private void Advance(float dt)
@@ -194,11 +262,15 @@ namespace UnityEngine
 			if (CurrentState == null || !gameObject.activeInHierarchy)
 				return;
 			m_StateTime += dt;
+			UpdateCurve();
 			if (m_EventsSent || m_StateTime < m_StateLength)
 				return;
 			m_EventsSent = true;
+			string held = m_HeldTrigger;
 			foreach (string ev in m_StateEvents)
 				SendEvent(ev);
+			if (held != null && held == m_HeldTrigger)
+				SetTrigger(held);
 		}
 
 		private void SendEvent(string ev)

@@ -35,8 +35,18 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+
 		[SerializeField] internal Sprite m_Sprite;
+		[SerializeField] internal Type m_Type = Type.Simple;
 		[SerializeField] internal float m_FillAmount = 1f;
+
+		// Filled: a bar that shows fillAmount (the player's screen command prints it)
+		public Type type
+		{
+			get { return m_Type; }
+			set { m_Type = value; }
+		}
 
 		public Sprite sprite
 		{

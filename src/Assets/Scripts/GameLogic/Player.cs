@@ -1381,6 +1381,7 @@ public class Player : MonoBehaviour
 		PanelManager.Instance.Transition(PanelID.HUD, "On");
 		
 		CurrentHealth = InitialHealth;
+		HUD.Instance.SetHealth(HUD.Instance.MainHealthBar, GetHealthPercent(), true);
 		SetRagdollEnabled(false);
 		if (MoveToFreeLaneOnRevive) {
 			FollowSplineScript.SwitchToFreeLane ();

@@ -1182,7 +1182,7 @@ public class Kit : MonoBehaviour
         interpValue = 0.0f;
         GameObject nodeContainer = GetOrCreateContainer(SPLINE_NODE_CONTAINER_NAME);
 
-        SplineNetworkNode[] existingNodes = nodeContainer.GetComponentsInChildren<SplineNetworkNode>();
+        SplineNetworkNode[] existingNodes = nodeContainer.GetComponentsInChildren<SplineNetworkNode>(true);
         foreach(SplineNetworkNode curr in existingNodes)
         {
             if(curr.next == null)

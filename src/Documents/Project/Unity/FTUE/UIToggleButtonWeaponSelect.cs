@@ -34,6 +34,14 @@ public class UIToggleButtonWeaponSelect : UIToggleButton {
 
 	public Weapon.WeaponNames WeaponName { get; private set; }
 
+	protected override Unlockables.States GetUnlockState() {
+		return Unlockables.Weapons.GetState(WeaponName);
+	}
+
+	protected override string GetIAPProductID() {
+		return "weapon_" + WeaponName.ToString().ToLower();
+	}
+
 	void OnEnable() {
 		// Update the objective set labels
 		for (int i = 0; i < GoalCSVReader.AllGoalsFromCSV.Count; i++) {
