@@ -1,4 +1,4 @@
-// Stand-in for the ClockStone Audio Toolkit (AudioController, AudioCategory, AudioItem, AudioObject): plays and stops items by name without sound.
+// Stand-in for the ClockStone Audio Toolkit (AudioController, AudioCategory, AudioItem, AudioObject): plays and stops items by name without sound, logging each item played.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,10 +28,12 @@ public class AudioController : MonoBehaviour
 			instance = this;
 	}
 
+	// logs the item played: what the player would hear
 	public static AudioObject Play(string audioID)
 	{
 		if (Instance == null)
 			return null;
+		Debug.Log("Audio: " + audioID);
 		if (!Instance.PlayingItems.Contains(audioID))
 			Instance.PlayingItems.Add(audioID);
 		return new AudioObject(audioID);

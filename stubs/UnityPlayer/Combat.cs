@@ -41,12 +41,14 @@ public static class Combat
 
 	// The character rigs' attack clips: a tap's "Attack1"/"Attack2" fires the ranged weapon in one hand or the other
 	// (each handler checks that its weapon is the current one); the melee swings play the slash effects. A weapon's
-	// start-up and finish play to their end (their events put the player back to running): a swipe or tap meanwhile
-	// waits for them.
+	// start-up and finish play to their end (their events put the player back to running): the running moves a swipe or
+	// tap starts meanwhile wait for them.
 	public static void CharacterClips(Animator anim)
 	{
-		anim.HoldTriggers("WeaponStartup");
-		anim.HoldTriggers("WeaponFinished");
+		string[] runningMoves = { "Attack1", "Attack2", "Jump", "Slide", "SwipeLeft", "SwipeRight",
+			"MeleeLeft_Start", "MeleeLeft", "MeleeRight_Start", "MeleeRight", "MeleeUp" };
+		anim.HoldTriggers("WeaponStartup", runningMoves);
+		anim.HoldTriggers("WeaponFinished", runningMoves);
 		anim.AddClip("Attack1", 0.1f, "Relay:AttackPistolL", "Relay:AttackFlintlockL", "Relay:AttackCrossbowA",
 			"Relay:AttackShotgunA", "Relay:AttackAssaultRifleA", "Relay:AttackGatlingGunA");
 		anim.AddClip("Attack2", 0.1f, "Relay:AttackPistolR", "Relay:AttackFlintlockR", "Relay:AttackCrossbowB",
@@ -54,7 +56,6 @@ public static class Combat
 		anim.AddClip("MeleeLeft", 0.3f, "Relay:FX_AttackLeft");
 		anim.AddClip("MeleeRight", 0.3f, "Relay:FX_AttackRight");
 		anim.AddClip("MeleeUp", 0.3f, "Relay:FX_AttackUp");
-		anim.AddClip("Slide", 0.75f, "Relay:FX_AttackDown");
 	}
 
 	// ---------------------------------------------------------------- art prefabs (ObjectWithPrefab.OnTrackPrefab)
@@ -142,7 +143,7 @@ public static class Combat
 		return Enemy<OnTrackEnemy>(pattern, lane, z, runSpeed);
 	}
 
-	// An enemy that drops in (Intro_Fall) and runs to meet the player at its spot
+	// An enemy that appears (Intro_Alive_FirstFrame) when the player comes near and runs to meet the player at its spot
 	public static OnTrackEnemyRunMeetPlayerAtPos EnemyMeetingPlayer(GameObject pattern, int lane, float z)
 	{
 		OnTrackEnemyRunMeetPlayerAtPos enemy = Enemy<OnTrackEnemyRunMeetPlayerAtPos>(pattern, lane, z, 12f);
@@ -220,11 +221,12 @@ public static class Combat
 		return pit;
 	}
 
-	// A stomper over the lane that comes down, waits and rises again (OnTrackMovingTrap moves its art)
-	public static OnTrackMovingTrap Stomper(GameObject pattern, int lane, float z)
+	// A stomper over the lane that comes down, waits and rises again (OnTrackMovingTrap moves its art), delay seconds late
+	public static OnTrackMovingTrap Stomper(GameObject pattern, int lane, float z, float delay = 0f)
 	{
 		OnTrackMovingTrap trap = Build.Add<OnTrackMovingTrap>(Levels.Place(pattern, "Stomper", lane, z),
-			"MovementType", OnTrackMovingTrap.MovementTypes.StompDown);
+			"MovementType", OnTrackMovingTrap.MovementTypes.StompDown,
+			"InitialDelay", delay);
 		trap.OnTrackPrefab = Art("Trap_Stomper", LayerCollideWithPlayer, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 1f));
 		return trap;
 	}
@@ -256,15 +258,15 @@ public static class Combat
 		return wire;
 	}
 
-	// An enemy waiting off the track (right of the lanes) that, once woken by a signal, runs into the lane at z and stands.
-	// Its path (a child the enemy moves beside itself on Awake) sits on the target spot, unrotated, so that a mirrored
-	// kit's flip moves it with the rest.
+	// An enemy waiting beside the track at z (right of the lanes, still over the kit's ground, where the kit keeps its
+	// on-track objects) that, once woken by a signal, runs into the lane 3 m nearer and stands there. Its path (a child the
+	// enemy moves beside itself on Awake) sits on that spot, unrotated, so that a mirrored kit's flip moves it too.
 	public static OnTrackEnemyCover Ambusher(GameObject pattern, int lane, float z)
 	{
-		GameObject go = Levels.Place(pattern, "Ambusher", 3, z + 4f);
+		GameObject go = Levels.Place(pattern, "Ambusher", 2, z);
 		go.transform.localEulerAngles = new Vector3(0f, 270f, 0f);
 		GameObject path = Build.Child(go, "Path");
-		path.transform.position = new Vector3(lane * SplineNetwork.defaultDistanceBetweenSplines, 0f, z);
+		path.transform.position = new Vector3(lane * SplineNetwork.defaultDistanceBetweenSplines, 0f, z - 3f);
 		path.transform.rotation = Quaternion.identity;
 		Build.Child(path, "Point_0");
 		OnTrackEnemyCover enemy = Build.Add<OnTrackEnemyCover>(go,
@@ -292,14 +294,26 @@ public static class Combat
 
 	// ---------------------------------------------------------------- the screen
 
-	// What the player sees of the track during a run: the on-track objects still in play up to 40 m ahead, nearest
-	// first, with their lane relative to the player's ("your lane", "1 lane left", ...)
+	// During a run: this run's counts (GameStats) that the HUD has no text for, and what the player sees of the track:
+	// the on-track objects still in play up to 40 m ahead, nearest first, with their lane relative to the player's
+	// ("your lane", "1 lane left", ...)
 	public static void Screen(StringBuilder text)
 	{
 		Player player = Player.Instance;
 		if (player == null || HUD.Instance == null || !HUD.Instance.gameObject.activeInHierarchy)
 			return;
+		List<string> counts = new List<string>();
+		foreach (GameStats.Ints stat in Enum.GetValues(typeof(GameStats.Ints)))
+		{
+			if (stat != GameStats.Ints.CoinsCollected && GameStats.GetThisRun(stat) != 0)
+				counts.Add(stat + " " + GameStats.GetThisRun(stat));
+		}
+		if (counts.Count > 0)
+			text.AppendLine("this run: " + string.Join(", ", counts));
 		Transform me = player.transform;
+		float height = me.position.y - player.FollowSplineScript.CurrentNode.transform.position.y;
+		if (height > 0.05f)
+			text.AppendLine("you: " + height.ToString("0.0", CultureInfo.InvariantCulture) + " m above the track");
 		List<KeyValuePair<float, string>> seen = new List<KeyValuePair<float, string>>();
 		foreach (OnTrack onTrack in UnityEngine.Object.FindObjectsOfType<OnTrack>())
 		{

@@ -471,7 +471,8 @@ public static class Interactions
 	{
 		string view = Build.Get(camera, "View").ToString();
 		Transform snap = (Transform)Build.Get(camera, "SnapTarget");
-		string shown = view == "FirstPerson" ? "first person" : view == "ThirdPerson" ? "third person" : "on " + (snap != null ? snap.name : "?");
+		bool following = camera.State == PlayerCamera.States.FollowTarget || camera.State == PlayerCamera.States.TransitioningToFollow;
+		string shown = view == "FirstPerson" ? "first person" : view == "ThirdPerson" || following ? "third person" : "on " + (snap != null ? snap.name : "?");
 		if (camera.State != PlayerCamera.States.FollowTarget && camera.State != PlayerCamera.States.SnappedToTarget)
 			shown += " (blending)";
 		return shown;

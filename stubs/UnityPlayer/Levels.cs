@@ -56,10 +56,10 @@ public static class Levels
 			Pattern("Pattern_Easy_CoinsAndHealth", p => { Combat.Coins(p, -1, 5f, 6); Combat.Health(p, 0, 15f); }),
 			Pattern("Pattern_Easy_Crate", p => { Combat.Breakable(p, 1, 15f); Combat.Coins(p, 1, 18f, 3); }),
 			Pattern("Pattern_Easy_Car", p => { Combat.BounceUp(p, -1, 12f); Combat.Coins(p, 1, 5f, 6); }),
-			Interactions.DoorPattern("Pattern_Easy_Door"),
-			Interactions.BulletTimeJumpPattern("Pattern_Easy_BulletTimeJump"),
-			Interactions.CutscenePattern("Pattern_Easy_Cutscene"),
-			Interactions.CameraOffsetPattern("Pattern_Easy_ThirdPerson"),
+			Interactions.DoorPattern("Pattern_Door"),
+			Interactions.BulletTimeJumpPattern("Pattern_BulletTimeJump"),
+			Interactions.CutscenePattern("Pattern_Cutscene"),
+			Interactions.CameraOffsetPattern("Pattern_ThirdPerson"),
 		};
 	}
 
@@ -77,8 +77,8 @@ public static class Levels
 			Pattern("Pattern_Medium_Stomper", p => { Combat.Coins(p, 1, 3f, 4); Combat.Stomper(p, 1, 15f); }),
 			Pattern("Pattern_Medium_Gate", p => Combat.Gate(p, -1, 20f)),
 			Pattern("Pattern_Medium_Ambush", p => { Combat.FallingSign(p, 2f); Combat.Tripwire(p, 6f, Combat.Ambusher(p, 1, 28f)); }),
-			Interactions.CoverPattern("Pattern_Medium_Cover", true),
-			Interactions.QTEPattern("Pattern_Medium_QTE"),
+			Interactions.CoverPattern("Pattern_Cover", true),
+			Interactions.QTEPattern("Pattern_QTE"),
 		};
 	}
 
@@ -90,8 +90,8 @@ public static class Levels
 			Pattern("Pattern_Hard_ChainsawThenEnemies", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Chainsaw); Combat.EnemyRow(p, 0, 18f, 2, 8f); }),
 			Pattern("Pattern_Hard_StakehammerThenEnemies", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Stakehammer); Combat.EnemyRow(p, 0, 18f, 2, 8f); }),
 			Pattern("Pattern_Hard_EnemiesMeetPlayer", p => { Combat.EnemyMeetingPlayer(p, -1, 25f); Combat.EnemyMeetingPlayer(p, 1, 29f); }),
-			Interactions.CoverPattern("Pattern_Hard_CoverAutoExit", false),
-			Interactions.QTEPattern("Pattern_Hard_QTE"),
+			Interactions.CoverPattern("Pattern_CoverAutoExit", false),
+			Interactions.QTEPattern("Pattern_QTE"),
 		};
 	}
 

@@ -1,74 +1,207 @@
 // J18-J22 and the in-run part of J23: cover, QTE, gesture-prompt door, bullet-time jump, cutscenes and camera offsets,
-// tutorial popups, each played through the Play button with the player's swipes and taps.
+// tutorial popups, each met in a run started with the Play button and played with the player's swipes and taps.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class InteractionTests
 {
-	readonly ITestOutputHelper output;
-
-	public InteractionTests(ITestOutputHelper output)
-	{
-		this.output = output;
-	}
-
 	[Fact]
-	public void Explore()
+	public void J18_CoverShootsTheEnemyAimedAtMovesOnSwipesAndTheExitSwipeRunsOn()
 	{
-		string file = "/tmp/inter/cmds.txt";
-		if (!System.IO.File.Exists(file))
-			return;
-		string[] lines = System.IO.File.ReadAllLines(file);
-		GameObject pattern = Levels.Provide(lines[0]) ?? FindPattern(lines[0]);
-		using (GameBoot game = new GameBoot())
-		using (new FirstPattern(pattern))
+		using (Run run = new Run(Interactions.CoverPattern("Pattern_Cover", true)))
 		{
-			PlayerPrefs.SetInt("FTUETutorialFinished", 1);
-			game.Boot();
-			int logged = 0;
-			for (int i = 1; i < lines.Length; i++)
-			{
-				output.WriteLine("> " + lines[i]);
-				if (lines[i] == "state")
-					output.WriteLine(State());
-				else if (lines[i] == "screen")
-					output.WriteLine(Commands.Screen());
-				else
-					Commands.Run(lines[i]);
-				lock (game.Log)
-				{
-					for (; logged < game.Log.Count; logged++)
-						if (!game.Log[logged].StartsWith("WWW") && !game.Log[logged].StartsWith("Upsight"))
-							output.WriteLine(game.Log[logged]);
-				}
-			}
-			output.WriteLine("stats: KillsInCover " + GameStats.GetThisRun(GameStats.Ints.KillsInCover) + " Kills " + GameStats.GetThisRun(GameStats.Ints.Kills) + " KillsHeavy " + GameStats.GetThisRun(GameStats.Ints.KillsHeavy) + " DoorBashes " + GameStats.GetThisRun(GameStats.Ints.DoorBashes) + " BTJ " + GameStats.GetThisRun(GameStats.Ints.BulletTimeJumps) + " DamageTaken " + GameStats.GetThisRun(GameStats.Ints.DamageTaken));
+			Assert.True(Until(() => Shows("camera: on CameraTargetInCover") && MainState() == "CoverDuck", 15f));
+			Assert.Equal(0f, Player.Instance.transform.position.x, 2);
+
+			// Taps stand up and shoot the enemy the camera points at; the other one shoots back meanwhile
+			Assert.True(TapUntil(() => Ints(GameStats.Ints.KillsInCover) == 1 && Ints(GameStats.Ints.DamageTaken) > 0, 10f));
+			Assert.True(run.Game.Logged("Audio: E_Cover_Death"));
+			Assert.True(run.Game.Logged("Audio: E_Cover_GunFire"));
+			Assert.True(Player.Instance.CurrentHealth < 100);
+
+			// A swipe right moves to the other cover position, aimed at the other enemy
+			Assert.True(Until(() => MainState() == "CoverDuck", 5f));
+			Commands.Swipe("right");
+			Assert.True(Until(() => MainState() == "CoverDuck", 2f));
+			Assert.Equal(SplineNetwork.defaultDistanceBetweenSplines, Player.Instance.transform.position.x, 2);
+			Assert.True(TapUntil(() => Ints(GameStats.Ints.KillsInCover) == 2, 10f));
+			Assert.Equal(2, Ints(GameStats.Ints.Kills));
+
+			// All dead: the exit swipe takes the player back to running
+			Assert.True(Until(() => Shows("leave cover: swipe up"), 3f));
+			Commands.Swipe("up");
+			Assert.Equal("Running", MainState());
+			float z = Player.Instance.transform.position.z;
+			Engine.Run(1f);
+			Assert.True(Player.Instance.transform.position.z > z + 3f);
 		}
 	}
 
-	static GameObject FindPattern(string name)
+	[Fact]
+	public void J19_QTESwipesComboTapsAndFinisherKillTheVampireAndAMissedMoveHurts()
 	{
-		foreach (Func<List<GameObject>> list in new Func<List<GameObject>>[] { Levels.IntroPatterns, Levels.EasyPatterns, Levels.MediumPatterns, Levels.HardPatterns })
-			foreach (GameObject p in list())
-				if (p.name == name)
-					return p;
-		throw new ArgumentException(name);
+		using (Run run = new Run(Interactions.QTEPattern("Pattern_QTE")))
+		{
+			Assert.True(Until(() => Shows("gesture: SwipeLeft now"), 15f));
+			Assert.Contains("SWIPE THE WAY THE ARROW POINTS!", Commands.Screen());
+			Assert.True(Until(() => Time.timeScale < 0.1f, 0.5f));
+			Commands.Swipe("left");
+			Assert.True(Until(() => Shows("gesture: SwipeUp now, SwipeRight next"), 3f));
+			Commands.Swipe("up");
+			// The combo's second swipe goes the wrong way: the move fails and the vampire hurts the player
+			Assert.True(Until(() => Shows("gesture: SwipeRight now"), 3f));
+			Commands.Swipe("left");
+			Assert.True(Until(() => Ints(GameStats.Ints.DamageTaken) == 35, 5f));
+			Assert.True(run.Game.Logged("Audio: QTE_Fail"));
+
+			// Enough taps land the tap-mash, the right swipe the finisher
+			Assert.True(Until(() => Shows("gesture: tap!"), 5f));
+			for (int i = 0; i < 12; i++)
+				Commands.Tap();
+			Assert.True(Until(() => Shows("gesture: SwipeDown now"), 5f));
+			Commands.Swipe("down");
+			Assert.True(Until(() => MainState() == "Running", 3f));
+
+			Assert.True(run.Game.Logged("Audio: QTE_Pass"));
+			Assert.Equal(1, Ints(GameStats.Ints.Kills));
+			Assert.Equal(1, Ints(GameStats.Ints.KillsHeavy));
+			// Put back on the track past the vampire (its LocatorSnapEnd, 6 m past where the player stood), running
+			float z = Player.Instance.transform.position.z;
+			Engine.Run(0.5f);
+			Assert.True(Player.Instance.transform.position.z > z + 6f);
+			Assert.Equal(1f, Time.timeScale);
+		}
 	}
 
-	static string State()
+	[Fact]
+	public void J20_TheRightSwipeBreaksTheDoorAndAWrongOneHurts()
 	{
-		return "MainState " + Build.Get(Player.Instance, "MainState") + ", pos " + Player.Instance.transform.position + ", health " + Player.Instance.CurrentHealth + ", t " + Time.time;
+		using (Run run = new Run(Interactions.DoorPattern("Pattern_Door"), Interactions.DoorPattern("Pattern_Door")))
+		{
+			Assert.True(Until(() => Shows("gesture: SwipeRight now"), 15f));
+			Assert.True(Until(() => Time.timeScale < 0.1f, 0.5f));
+			Commands.Swipe("right");
+			Assert.True(Until(() => Ints(GameStats.Ints.DoorBashes) == 1, 3f));
+			Assert.Equal(100, Player.Instance.CurrentHealth);
+			Assert.True(run.Game.Logged("Audio: QTE_DoorBash_Prompt"));
+
+			// The next door, swiped the wrong way
+			Assert.True(Until(() => Shows("gesture: SwipeRight now"), 10f));
+			Commands.Swipe("left");
+			Assert.True(Until(() => Ints(GameStats.Ints.DamageTaken) == 40, 3f));
+			Assert.Equal(1, Ints(GameStats.Ints.DoorBashes));
+			Assert.True(run.Game.Logged("Audio: QTE_Fail"));
+		}
 	}
 
-	// Makes pattern the first on-track pattern every endless level spawns (its intro pattern), until disposed
-	sealed class FirstPattern : IDisposable
+	[Fact]
+	public void J21_ASwipeUpAtTheJumpSlowsTimeAndJumpsOverTheCar()
 	{
-		readonly List<KeyValuePair<EndlessMode.EndlessKitData, List<GameObject>>> saved = new List<KeyValuePair<EndlessMode.EndlessKitData, List<GameObject>>>();
+		using (Run run = new Run(Interactions.BulletTimeJumpPattern("Pattern_BulletTimeJump")))
+		{
+			Assert.True(Until(() => Build.Get(Player.Instance, "InteractType").ToString() == "BulletTimeJump", 15f));
+			Commands.Swipe("up");
+			Assert.Equal(1, Ints(GameStats.Ints.BulletTimeJumps));
+			Assert.True(run.Game.Logged("Audio: BulletTime"));
+			Assert.True(Until(() => Time.timeScale < 0.2f, 1f));
+			Assert.Contains("camera: on CameraTarget", Commands.Screen());
+			Assert.True(Until(() => Time.timeScale == 1f && Shows("camera: first person"), 15f));
+			Assert.Equal(0, Ints(GameStats.Ints.DamageTaken));
+		}
+	}
 
-		public FirstPattern(GameObject pattern)
+	[Fact]
+	public void J22_ACutsceneTakesTheCameraAndGivesItBackAndCameraOffsetsSwitchPerson()
+	{
+		using (Run run = new Run(Interactions.CutscenePattern("Pattern_Cutscene"), Interactions.CameraOffsetPattern("Pattern_ThirdPerson")))
+		{
+			Assert.True(Until(() => Shows("camera: on CameraTarget"), 15f));
+			Assert.DoesNotContain("Panel_Hud", Commands.Screen());
+			Assert.Equal(PlayerCamera.States.SnappedToTarget, PlayerCamera.Instance.State);
+			Assert.True(Until(() => Shows("panels: Panel_Hud") && Shows("camera: third person"), 3f));
+			Assert.True(Until(() => Shows("camera: first person"), 5f));
+			Assert.True(PlayerCamera.Instance.IsInFirstPerson());
+
+			// The next kit: third person for a stretch, then first person again
+			Assert.True(Until(() => Shows("camera: third person"), 6f));
+			Assert.False(PlayerCamera.Instance.IsInFirstPerson());
+			Assert.True(Until(() => PlayerCamera.Instance.IsInFirstPerson(), 5f));
+		}
+	}
+
+	[Fact]
+	public void J23_TutorialPopupsShowTheirTextAndWaitForTheirGesture()
+	{
+		using (GameBoot game = new GameBoot().Boot())
+		{
+			Assert.True(Commands.Click("Button_Play"));
+			Assert.True(Until(() => Shows("MainText: SWIPE LEFT TO CHANGE LANE"), 15f));
+			Assert.Contains("gesture: SwipeLeft", Commands.Screen());
+			Assert.True(Until(() => Time.timeScale == 0f, 0.5f));
+			float z = Player.Instance.transform.position.z;
+
+			Commands.Swipe("right");
+			Engine.Run(1f);
+			Assert.Contains("MainText: SWIPE LEFT TO CHANGE LANE", Commands.Screen());
+			Assert.Equal(z, Player.Instance.transform.position.z, 2);
+
+			Commands.Swipe("left");
+			Assert.True(Until(() => !Shows("SWIPE LEFT TO CHANGE LANE"), 3f));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Until(() => Player.Instance.transform.position.x < -1.4f, 2f));
+			Assert.True(Until(() => Shows("MainText: SWIPE RIGHT TO CHANGE LANE"), 5f));
+		}
+	}
+
+	// ---------------------------------------------------------------- helpers
+
+	static string MainState()
+	{
+		return Build.Get(Player.Instance, "MainState").ToString();
+	}
+
+	static int Ints(GameStats.Ints stat)
+	{
+		return GameStats.GetThisRun(stat);
+	}
+
+	static bool Shows(string text)
+	{
+		return Commands.Screen().Contains(text);
+	}
+
+	// Runs frames until condition holds (true) or seconds have passed (false)
+	static bool Until(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds; t += Engine.FrameStep)
+		{
+			if (condition())
+				return true;
+			Engine.Frame();
+		}
+		return condition();
+	}
+
+	// Taps about four times a second until condition holds
+	static bool TapUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 0.25f)
+		{
+			Commands.Tap();
+			Engine.Run(0.25f - 2 * Engine.FrameStep);
+		}
+		return condition();
+	}
+
+	// A run of the endless level with the tutorial done, pattern first and next (if any) in the kits after it
+	sealed class Run : IDisposable
+	{
+		public readonly GameBoot Game = new GameBoot();
+		readonly List<Action> restore = new List<Action>();
+
+		public Run(GameObject pattern, GameObject next = null)
 		{
 			foreach (LevelManager.Environments e in Enum.GetValues(typeof(LevelManager.Environments)))
 			{
@@ -78,16 +211,24 @@ public class InteractionTests
 					continue;
 				foreach (EndlessMode.EndlessKitData data in endless.endlessKitData)
 				{
-					saved.Add(new KeyValuePair<EndlessMode.EndlessKitData, List<GameObject>>(data, data.onTrackPatternsIntro));
-					data.onTrackPatternsIntro = new List<GameObject> { pattern };
+					EndlessMode.EndlessKitData d = data;
+					List<GameObject> intro = d.onTrackPatternsIntro, easy = d.onTrackPatternsEasy;
+					restore.Add(() => { d.onTrackPatternsIntro = intro; d.onTrackPatternsEasy = easy; });
+					d.onTrackPatternsIntro = new List<GameObject> { pattern };
+					if (next != null)
+						d.onTrackPatternsEasy = new List<GameObject> { next };
 				}
 			}
+			PlayerPrefs.SetInt("FTUETutorialFinished", 1);
+			Game.Boot();
+			Assert.True(Commands.Click("Button_Play"));
 		}
 
 		public void Dispose()
 		{
-			foreach (KeyValuePair<EndlessMode.EndlessKitData, List<GameObject>> s in saved)
-				s.Key.onTrackPatternsIntro = s.Value;
+			foreach (Action a in restore)
+				a();
+			Game.Dispose();
 		}
 	}
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class OnTrackMovingTrap : OnTrack {
+public class OnTrackMovingTrap : OnTrackInstantDeath {
   public enum MovementTypes {
     StompDown,
     SlideLeft,

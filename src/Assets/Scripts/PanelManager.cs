@@ -111,7 +111,7 @@ public class PanelManager : MonoBehaviour
 		CurrentScreen = previous;
 	}
 
-	// Goes back to a screen, forgetting the history after it
+	// Goes back to a screen, forgetting the history after it (back to the first screen: with the others shown at the start)
 	public void ReturnToScreen(PanelID id)
 	{
 		int index = NavHistory.LastIndexOf(id);
@@ -127,5 +127,12 @@ public class PanelManager : MonoBehaviour
 		DisableScreen(CurrentScreen);
 		EnableScreen(id);
 		CurrentScreen = id;
+		if (id == FirstScreens[0])
+		{
+			for (int i = 1; i < FirstScreens.Length; i++)
+			{
+				EnableScreen(FirstScreens[i]);
+			}
+		}
 	}
 }

@@ -63,7 +63,7 @@ namespace UnityEngine
 			public string curve;
 			public float curveStart;
 			public float curveEnd;
-			public bool holdsTriggers;
+			public string[] heldTriggers;
 		}
 
 		[SerializeField] internal List<PlaceholderClip> m_Clips = new List<PlaceholderClip>();
@@ -132,19 +132,20 @@ namespace UnityEngine
 			StartState(stateName, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 
-		// Triggers set while the clip named name plays wait until it has played (a Unity state left only at its exit time)
-		public void HoldTriggers(string name)
+		// The given triggers, set while the clip named name plays, wait until it has played (a Unity state whose transitions
+		// on them leave only at its exit time); the last one set then starts.
+		public void HoldTriggers(string name, params string[] triggers)
 		{
 			foreach (PlaceholderClip clip in m_Clips)
 			{
 				if (clip.name == name)
-					clip.holdsTriggers = true;
+					clip.heldTriggers = triggers;
 			}
 		}
 
 		public void SetTrigger(string name)
 		{
-			if (m_StateClip != null && m_StateClip.holdsTriggers && !m_EventsSent)
+			if (m_StateClip != null && m_StateClip.heldTriggers != null && !m_EventsSent && Array.IndexOf(m_StateClip.heldTriggers, name) >= 0)
 			{
 				m_HeldTrigger = name;
 				return;

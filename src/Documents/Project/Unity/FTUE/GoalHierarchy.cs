@@ -117,13 +117,13 @@ public class GoalHierarchy : MonoBehaviour {
 			RefreshSkipOrCompleteVisibility();
 
 			if (GoalFollowing.IsCompleted()) {
-				// Notify our parent so it can restore all the buttons
-				ParentList.ChildGoalJustCompleted();
-
 				// Upsight
 				var eventInfo = new System.Collections.Generic.Dictionary<string, object>();
 				eventInfo.Add("Goal", GoalFollowing.Description);
 				UpsightHandler.TrackEvent("Goal.Complete", eventInfo);
+
+				// Notify our parent so it can restore all the buttons
+				ParentList.ChildGoalJustCompleted();
 			}
 
 			// Disable us so we don't waste time
@@ -155,8 +155,6 @@ public class GoalHierarchy : MonoBehaviour {
 			BarProgress = 1;
 			UpdateHUD();
 
-			ParentList.ChildGoalJustCompleted();
-
 			// Upsight
 			var eventInfo = new System.Collections.Generic.Dictionary<string, object>();
 			eventInfo.Add("Goal", GoalFollowing.Description);
@@ -167,6 +165,8 @@ public class GoalHierarchy : MonoBehaviour {
 			
 			// Play SFX
 			AudioController.Play("UI_Purchase");
+
+			ParentList.ChildGoalJustCompleted();
 		} else {
 			// Failed to purchase, switch to the IAP screen
 			// We hack the nav history to ensure you can return to the previous screen
