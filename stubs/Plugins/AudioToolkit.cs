@@ -44,11 +44,6 @@ public class AudioController : MonoBehaviour
 		return Instance != null && Instance.PlayingItems.Remove(audioID);
 	}
 
-	public static bool IsPlaying(string audioID)
-	{
-		return Instance != null && Instance.PlayingItems.Contains(audioID);
-	}
-
 	public static void StopCategory(string category, float fadeOut)
 	{
 		AudioCategory cat = GetCategory(category);

@@ -15,9 +15,7 @@ public class GooglePurchase
 {
 	public enum GooglePurchaseState
 	{
-		purchased,
-		canceled,
-		refunded
+		purchased
 	}
 
 	public string productId;

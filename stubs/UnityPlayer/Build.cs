@@ -29,11 +29,6 @@ public static class Build
 		return go;
 	}
 
-	public static GameObject Child(Component parent, string name, bool active = true)
-	{
-		return Child(parent.gameObject, name, active);
-	}
-
 	// Activates the roots made since the last call, in the order they were made: that is the Awake order.
 	public static void Activate()
 	{
@@ -92,11 +87,6 @@ public static class Build
 		if (info == null)
 			throw new MissingFieldException(target.GetType().Name, field);
 		return info.GetValue(target);
-	}
-
-	public static bool HasField(object target, string field)
-	{
-		return FindField(target.GetType(), field) != null;
 	}
 
 	static FieldInfo FindField(Type type, string field)

@@ -211,22 +211,21 @@ public static class Combat
 		return platform;
 	}
 
-	// A pit, 3 m long: falling in kills (the player drops dropDistance); an invincible player is moved to a free lane
-	public static OnTrackInstantDeath Pit(GameObject pattern, int lane, float z, float dropDistance = 5f)
+	// A pit, 3 m long: falling in kills (the player drops 5 m); an invincible player is moved to a free lane
+	public static OnTrackInstantDeath Pit(GameObject pattern, int lane, float z)
 	{
 		OnTrackInstantDeath pit = Build.Add<OnTrackInstantDeath>(Levels.Place(pattern, "Pit", lane, z),
-			"PlayerDropDistance", dropDistance);
+			"PlayerDropDistance", 5f);
 		pit.InvincibleBehaviour = OnTrackInstantDeath.InvincibleBehaviours.ChangeLane;
 		pit.OnTrackPrefab = Art("Pit_InstantDeath", LayerCollideWithPlayer, new Vector3(0f, 0f, 1.5f), new Vector3(1.2f, 0.4f, 3f));
 		return pit;
 	}
 
-	// A stomper over the lane that comes down, waits and rises again (OnTrackMovingTrap moves its art), delay seconds late
-	public static OnTrackMovingTrap Stomper(GameObject pattern, int lane, float z, float delay = 0f)
+	// A stomper over the lane that comes down, waits and rises again (OnTrackMovingTrap moves its art)
+	public static OnTrackMovingTrap Stomper(GameObject pattern, int lane, float z)
 	{
 		OnTrackMovingTrap trap = Build.Add<OnTrackMovingTrap>(Levels.Place(pattern, "Stomper", lane, z),
-			"MovementType", OnTrackMovingTrap.MovementTypes.StompDown,
-			"InitialDelay", delay);
+			"MovementType", OnTrackMovingTrap.MovementTypes.StompDown);
 		trap.OnTrackPrefab = Art("Trap_Stomper", LayerCollideWithPlayer, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 1f));
 		return trap;
 	}

@@ -237,11 +237,11 @@ public static class Interactions
 			GameObject body = Build.Child(go, "Body");
 			Animator anim = Build.Add<Animator>(body);
 			Build.Add<AnimationEventRelay>(body);
-			anim.AddClip("CVR_Crouch", 0.3f, Relay("CoverDuckingFinished"));
+			anim.AddClip("CVR_Crouch", 0.3f, Prefabs.Relay("CoverDuckingFinished"));
 			// "CVR_Stand" emerges from the crouch; from a shot it only stands
-			anim.AddTransitionClip("CVR_Crouch", "CVR_Stand", 0.3f, Relay("CoverEmergingFinished"));
-			anim.AddClip("CVR_PreShoot", 0.3f, Relay("CoverPreShootFinished"));
-			anim.AddClip("CVR_Shoot", 0.1f, Relay("CoverShootGun"));
+			anim.AddTransitionClip("CVR_Crouch", "CVR_Stand", 0.3f, Prefabs.Relay("CoverEmergingFinished"));
+			anim.AddClip("CVR_PreShoot", 0.3f, Prefabs.Relay("CoverPreShootFinished"));
+			anim.AddClip("CVR_Shoot", 0.1f, Prefabs.Relay("CoverShootGun"));
 			body.layer = LayerShootable;
 			BoxCollider box = Build.Add<BoxCollider>(body);
 			box.center = new Vector3(0f, 1f, 0f);
@@ -271,12 +271,12 @@ public static class Interactions
 			GameObject body = Build.Child(go, "Vampire");
 			Animator anim = Build.Add<Animator>(body);
 			Build.Add<AnimationEventRelay>(body);
-			anim.AddClip("QTE_AttackLeft", 1f, Relay("StartCameraShake", "HurtOrKillPlayer"));
-			anim.AddClip("QTE_AttackRight", 1f, Relay("StartCameraShake", "HurtOrKillPlayer"));
+			anim.AddClip("QTE_AttackLeft", 1f, Prefabs.Relay("StartCameraShake", "HurtOrKillPlayer"));
+			anim.AddClip("QTE_AttackRight", 1f, Prefabs.Relay("StartCameraShake", "HurtOrKillPlayer"));
 			// Tap-mash (GameSettings.QTETap*Anims): each hit reaction ends in an attack unless the next tap comes first
-			anim.AddClip("QTE_TapAttack", 1f, Relay("HurtOrKillPlayer"));
-			anim.AddClip("QTE_TapHit", 0.8f, Relay("HurtOrKillPlayer"));
-			anim.AddClip("QTE_TapSuccess", 0.5f, Relay("AdvanceQTESequence"));
+			anim.AddClip("QTE_TapAttack", 1f, Prefabs.Relay("HurtOrKillPlayer"));
+			anim.AddClip("QTE_TapHit", 0.8f, Prefabs.Relay("HurtOrKillPlayer"));
+			anim.AddClip("QTE_TapSuccess", 0.5f, Prefabs.Relay("AdvanceQTESequence"));
 
 			Build.Add<LocatorSnapStart>(Build.Child(go, "LocatorSnapStart")).transform.localPosition = new Vector3(0f, 0f, -2f);
 			Build.Add<LocatorSnapEnd>(Build.Child(go, "LocatorSnapEnd")).transform.localPosition = new Vector3(0f, 0f, 4f);
@@ -298,7 +298,7 @@ public static class Interactions
 			Build.Add<AnimationEventRelay>(door);
 			Levels.Hitbox(door, new Vector3(0f, 1f, 0f), new Vector3(1.4f, 2f, 0.3f));
 			Build.Add<LocatorSnapStart>(Build.Child(go, "LocatorSnapStart"));
-			PrefabCamera(go, new Vector3(1.5f, 1.8f, -5f), new Vector3(0f, 1f, 0f), "Door_Approach", 0.5f, Relay("ResumePlayerCamera"));
+			PrefabCamera(go, new Vector3(1.5f, 1.8f, -5f), new Vector3(0f, 1f, 0f), "Door_Approach", 0.5f, Prefabs.Relay("ResumePlayerCamera"));
 			return go;
 		});
 	}
@@ -349,20 +349,20 @@ public static class Interactions
 		foreach (string side in new[] { "L", "R" })
 		{
 			// The player moves into cover as the clip's PositionLerp goes from 0 to 1
-			anim.AddClip("CVR_Enter_" + side, 0.6f, Relay("CoverEntryFinished"));
+			anim.AddClip("CVR_Enter_" + side, 0.6f, Prefabs.Relay("CoverEntryFinished"));
 			anim.AddCurve("CVR_Enter_" + side, "PositionLerp", 0f, 1f);
-			anim.AddClip("CVR_EnterShort_" + side, 0.4f, Relay("CoverEntryFinished"));
+			anim.AddClip("CVR_EnterShort_" + side, 0.4f, Prefabs.Relay("CoverEntryFinished"));
 			anim.AddCurve("CVR_EnterShort_" + side, "PositionLerp", 0f, 1f);
-			anim.AddClip("CVR_Crouch_" + side, 0.25f, Relay("CoverDuckingFinished"));
-			anim.AddClip("CVR_Exit_" + side, 0.5f, Relay("SetAccelerationCoverExit0", "SetAccelerationCoverExit1", "SetAccelerationCoverExit2"));
+			anim.AddClip("CVR_Crouch_" + side, 0.25f, Prefabs.Relay("CoverDuckingFinished"));
+			anim.AddClip("CVR_Exit_" + side, 0.5f, Prefabs.Relay("SetAccelerationCoverExit0", "SetAccelerationCoverExit1", "SetAccelerationCoverExit2"));
 		}
-		anim.AddClip("CVR_Exit_F", 0.5f, Relay("SetAccelerationCoverExit0", "SetAccelerationCoverExit1", "SetAccelerationCoverExit2"));
-		anim.AddClip("CVR_Stand", 0.2f, Relay("CoverEmergingFinished"));
+		anim.AddClip("CVR_Exit_F", 0.5f, Prefabs.Relay("SetAccelerationCoverExit0", "SetAccelerationCoverExit1", "SetAccelerationCoverExit2"));
+		anim.AddClip("CVR_Stand", 0.2f, Prefabs.Relay("CoverEmergingFinished"));
 		foreach (string dir in new[] { "Up", "Down", "Left", "Right" })
-			anim.AddClip("QTE_Swipe" + dir, 0.3f, Relay("HitQTEEnemyNow"));
-		anim.AddClip("QTE_Special", 1f, Relay("AdvanceQTESequence"));
-		anim.AddClip("QTE_FlinchLeft", 0.5f, Relay("FlinchFinished"));
-		anim.AddClip("QTE_FlinchRight", 0.5f, Relay("FlinchFinished"));
+			anim.AddClip("QTE_Swipe" + dir, 0.3f, Prefabs.Relay("HitQTEEnemyNow"));
+		anim.AddClip("QTE_Special", 1f, Prefabs.Relay("AdvanceQTESequence"));
+		anim.AddClip("QTE_FlinchLeft", 0.5f, Prefabs.Relay("FlinchFinished"));
+		anim.AddClip("QTE_FlinchRight", 0.5f, Prefabs.Relay("FlinchFinished"));
 	}
 
 	// A HUD gesture indicator plays a clip named after the gesture; when it has appeared, its swipe (or tap) period
@@ -479,14 +479,6 @@ public static class Interactions
 	}
 
 	// ---------------------------------------------------------------- helpers
-
-	static string[] Relay(params string[] methods)
-	{
-		string[] events = new string[methods.Length];
-		for (int i = 0; i < methods.Length; i++)
-			events[i] = "Relay:" + methods[i];
-		return events;
-	}
 
 	// Sets an enum field whose type is private to its class, by the value's name
 	static void SetEnum(object target, string field, string value)

@@ -49,7 +49,7 @@ public static class Prefabs
 	}
 
 	// The animation events every character rig sends through its AnimationEventRelay to the Player.
-	static string[] Relay(params string[] methods)
+	public static string[] Relay(params string[] methods)
 	{
 		string[] events = new string[methods.Length];
 		for (int i = 0; i < methods.Length; i++)

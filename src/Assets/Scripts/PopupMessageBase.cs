@@ -70,15 +70,9 @@ public class PopupMessageBase : MonoBehaviour
 
 		TitleText.text = info.Title;
 		MessageText.text = info.Message;
-		if (ButtonText != null)
-		{
-			ButtonText.text = string.IsNullOrEmpty(info.ButtonText) ? "OK" : info.ButtonText;
-		}
-		if (PopupImage != null)
-		{
-			PopupImage.sprite = info.Image;
-			PopupImage.gameObject.SetActive(info.Image != null);
-		}
+		ButtonText.text = string.IsNullOrEmpty(info.ButtonText) ? "OK" : info.ButtonText;
+		PopupImage.sprite = info.Image;
+		PopupImage.gameObject.SetActive(info.Image != null);
 	}
 
 	// Closes the popup (its button calls this) and shows the next one

@@ -16,14 +16,6 @@ public class TimeScaleController : MonoBehaviour
 		Instance = this;
 	}
 
-	void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
-
 	void Update()
 	{
 		if (Easing)

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Application: OpenURL prints the address, Quit asks the loop to end.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: parts of a GameObject; scripts get the engine's messages.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -15,22 +14,14 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return gameObjectField; } }
 		public Transform transform { get { return (object)gameObjectField == null ? null : gameObjectField.transform; } }
-		public string tag { get { return gameObjectField.tag; } set { gameObjectField.tag = value; } }
 
 		public T GetComponent<T>() { return gameObjectField.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObjectField.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObjectField.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObjectField.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectField.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return gameObjectField.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectField.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObjectField.GetComponentInParent<T>(); }
-		public bool CompareTag(string tag) { return gameObjectField.CompareTag(tag); }
-
-		public void SendMessage(string methodName) { gameObjectField.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObjectField.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectField.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectField.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -59,30 +50,10 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if ((object)routine != null && ReferenceEquals(routine.owner, this)) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in Engine.coroutines)
-				if (ReferenceEquals(c.owner, this) && c.routine == routine) c.done = true;
-		}
-
-		// Matches coroutines by their iterator method's name.
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in Engine.coroutines)
-				if (ReferenceEquals(c.owner, this) && c.routine.GetType().Name.StartsWith("<" + methodName + ">")) c.done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in Engine.coroutines)
 				if (ReferenceEquals(c.owner, this)) c.done = true;
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
 		Log,
 		Exception
@@ -17,13 +16,10 @@ namespace UnityEngine
 		public static event Action<string, LogType> LogMessage;
 
 		public static void Log(object message) { Write(message, LogType.Log, ""); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning, "Warning: "); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write(message, LogType.Error, "Error: "); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Write(exception, LogType.Exception, ""); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		static void Write(object message, LogType type, string prefix)
 		{

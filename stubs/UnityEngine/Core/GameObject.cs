@@ -17,8 +17,6 @@ namespace UnityEngine
 		internal int sceneHandle;     // meaningful on root objects: the scene the object belongs to
 		Transform transformField;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -32,17 +30,10 @@ namespace UnityEngine
 			Attach(transformField);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public Transform transform { get { return transformField; } }
 		public GameObject gameObject { get { return this; } }
-		public Scene scene { get { return new Scene(transform.root.gameObject.sceneHandle); } }
 		public bool activeSelf { get { return activeSelfField; } }
 
 		public bool activeInHierarchy
@@ -61,8 +52,6 @@ namespace UnityEngine
 			activeSelfField = value;
 			Engine.Refresh(this);
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		internal void Attach(Component c)
 		{
@@ -157,9 +146,6 @@ namespace UnityEngine
 			foreach (Transform child in transformField.children)
 				child.gameObjectField.Collect(result, includeInactive, false);
 		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// Calls methodName (public or not, 0 or 1 parameter) on every MonoBehaviour of this object.

@@ -6,11 +6,7 @@ namespace UnityEngine
 	// Unity's key codes (the numbers match Unity's); the code uses Escape (Android back) and F.
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		Mouse0 = 323, Mouse1, Mouse2
+		Escape = 27, F = 102
 	}
 
 	public static class Input
@@ -45,7 +41,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
 		// The presses and releases since the last frame become this frame's edges.
 		internal static void BeginFrame()

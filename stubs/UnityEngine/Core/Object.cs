@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Object: the base of everything the engine owns; a destroyed object equals null.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,8 +16,6 @@ namespace UnityEngine
 			get { Component c = this as Component; return c != null && (object)c.gameObjectField != null ? c.gameObjectField.name : objectName; }
 			set { Component c = this as Component; if (c != null && (object)c.gameObjectField != null) c.gameObjectField.name = value; else objectName = value; }
 		}
-
-		public int GetInstanceID() { return instanceID; }
 
 		internal static bool IsAlive(Object o) { return (object)o != null && !o.destroyed; }
 
@@ -45,15 +42,7 @@ namespace UnityEngine
 
 		// Instantiate: see Cloner for the copy rules.
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, true, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, true, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, false, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		// Destroyed at the end of the frame (or t seconds of game time later).
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static Func<string, Type, Object> Provider;
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance) { return Provider == null ? null : Provider(path, systemTypeInstance); }
 	}
 }

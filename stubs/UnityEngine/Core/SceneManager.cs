@@ -12,8 +12,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return SceneManager.Info(handle).name; } }
 		public int buildIndex { get { return SceneManager.Info(handle).buildIndex; } }
-		public bool isLoaded { get { return SceneManager.loaded.ContainsKey(handle); } }
-		public bool IsValid() { return handle != 0; }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -22,9 +20,6 @@ namespace UnityEngine.SceneManagement
 				if ((object)go.transform.parentField == null && go.sceneHandle == handle) roots.Add(go);
 			return roots.ToArray();
 		}
-
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
 		public override bool Equals(object other) { return other is Scene && ((Scene)other).handle == handle; }
 		public override int GetHashCode() { return handle; }
 	}
@@ -55,8 +50,6 @@ namespace UnityEngine.SceneManagement
 			names.Add(name);
 			builders.Add(build);
 		}
-
-		public static int sceneCountInBuildSettings { get { return names.Count; } }
 
 		public static Scene GetActiveScene() { return new Scene(activeHandle); }
 

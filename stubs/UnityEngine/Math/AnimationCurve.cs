@@ -32,34 +32,7 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return Keys.Length; } }
-
-		public Keyframe this[int index] { get { return Keys[index]; } }
-
 		Keyframe[] Keys { get { return m_Keys ?? new Keyframe[0]; } }
-
-		// Adds a key and returns its index, or -1 when a key already has that time.
-		public int AddKey(Keyframe key)
-		{
-			List<Keyframe> list = new List<Keyframe>(Keys);
-			int index = 0;
-			while (index < list.Count && list[index].time < key.time)
-			{
-				index++;
-			}
-			if (index < list.Count && list[index].time == key.time)
-			{
-				return -1;
-			}
-			list.Insert(index, key);
-			m_Keys = list.ToArray();
-			return index;
-		}
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
 
 		public float Evaluate(float time)
 		{
@@ -105,11 +78,6 @@ namespace UnityEngine
 		{
 			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

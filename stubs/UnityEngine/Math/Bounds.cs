@@ -72,54 +72,6 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test. distance is where the ray enters the box; it is negative when the origin is inside, as in Unity.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 origin = ray.origin;
-			Vector3 dir = ray.direction;
-			float tNear = float.NegativeInfinity;
-			float tFar = float.PositiveInfinity;
-			distance = 0f;
-			for (int axis = 0; axis < 3; axis++)
-			{
-				if (Mathf.Abs(dir[axis]) < 1E-12f)
-				{
-					if (origin[axis] < lo[axis] || origin[axis] > hi[axis])
-					{
-						return false;
-					}
-					continue;
-				}
-				float t1 = (lo[axis] - origin[axis]) / dir[axis];
-				float t2 = (hi[axis] - origin[axis]) / dir[axis];
-				if (t1 > t2)
-				{
-					float swap = t1;
-					t1 = t2;
-					t2 = swap;
-				}
-				if (t1 > tNear) tNear = t1;
-				if (t2 < tFar) tFar = t2;
-				if (tNear > tFar || tFar < 0f)
-				{
-					return false;
-				}
-			}
-			distance = tNear;
-			return true;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
-
 		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
 		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
 		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }

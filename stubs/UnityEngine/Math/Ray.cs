@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Ray: an origin and a normalized direction.
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -25,11 +24,6 @@ namespace UnityEngine
 		{
 			get { return m_Direction; }
 			set { m_Direction = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return m_Origin + m_Direction * distance;
 		}
 
 		public override string ToString()

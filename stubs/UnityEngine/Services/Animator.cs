@@ -7,17 +7,13 @@ namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
-		private readonly string m_Name;
 		private readonly float m_Length;
 		private readonly float m_NormalizedTime;
-		private readonly float m_Speed;
 
-		internal AnimatorStateInfo(string name, float length, float normalizedTime, float speed)
+		internal AnimatorStateInfo(float length, float normalizedTime)
 		{
-			m_Name = name;
 			m_Length = length;
 			m_NormalizedTime = normalizedTime;
-			m_Speed = speed;
 		}
 
 		public float length
@@ -29,22 +25,11 @@ namespace UnityEngine
 		{
 			get { return m_NormalizedTime; }
 		}
-
-		public float speed
-		{
-			get { return m_Speed; }
-		}
-
-		public bool IsName(string name)
-		{
-			return !string.IsNullOrEmpty(m_Name) && (name == m_Name || name == "Base Layer." + m_Name);
-		}
 	}
 
 	public enum AnimatorUpdateMode
 	{
 		Normal,
-		AnimatePhysics,
 		UnscaledTime
 	}
 
@@ -70,10 +55,7 @@ namespace UnityEngine
 		[SerializeField] internal AnimatorUpdateMode m_UpdateMode;
 
 		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-		private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-		private readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
 		private readonly HashSet<string> m_Triggers = new HashSet<string>();
-		private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
 		private float m_Speed = 1f;
 		private float m_StateLength;
 		private float m_StateTime;
@@ -173,43 +155,14 @@ namespace UnityEngine
 			return m_Floats.TryGetValue(name, out v) ? v : 0f;
 		}
 
-		public void SetBool(string name, bool value)
-		{
-			m_Bools[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			bool v;
-			return m_Bools.TryGetValue(name, out v) && v;
-		}
-
-		public void SetInteger(string name, int value)
-		{
-			m_Ints[name] = value;
-		}
-
-		public int GetInteger(string name)
-		{
-			int v;
-			return m_Ints.TryGetValue(name, out v) ? v : 0;
-		}
-
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
-			m_LayerWeights[layerIndex] = weight;
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			return m_LayerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			float normalized = m_StateLength > 0f ? m_StateTime / m_StateLength : (CurrentState == null ? 0f : 1f);
-			return new AnimatorStateInfo(CurrentState, m_StateLength, normalized, m_Speed);
+			return new AnimatorStateInfo(m_StateLength, normalized);
 		}
 
 		// Advances the animator by deltaTime (times speed), as Unity's manual Animator.Update does.

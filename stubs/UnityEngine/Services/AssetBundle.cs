@@ -11,10 +11,6 @@ namespace UnityEngine
 	{
 		private readonly byte[] m_Bytes;
 
-		public TextAsset() : this("")
-		{
-		}
-
 		public TextAsset(string text)
 		{
 			m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
@@ -33,11 +29,6 @@ namespace UnityEngine
 				int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
 				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
 			}
-		}
-
-		public byte[] bytes
-		{
-			get { return (byte[])m_Bytes.Clone(); }
 		}
 
 		public override string ToString()
@@ -60,18 +51,6 @@ namespace UnityEngine
 
 		private AssetBundle()
 		{
-		}
-
-		public static AssetBundle LoadFromMemory(byte[] binary)
-		{
-			return LoadFromMemoryNamed(binary, "AssetBundle");
-		}
-
-		public static AssetBundle LoadFromFile(string path)
-		{
-			if (!File.Exists(path))
-				return null;
-			return LoadFromMemoryNamed(File.ReadAllBytes(path), Path.GetFileName(path));
 		}
 
 		// null if the data is not a zip.
@@ -128,19 +107,9 @@ namespace UnityEngine
 			return names.ToArray();
 		}
 
-		public bool Contains(string name)
-		{
-			return FindFile(name) != null || FindPrefab(name) != null;
-		}
-
 		public T LoadAsset<T>(string name) where T : Object
 		{
 			return LoadAsset(name, typeof(T)) as T;
-		}
-
-		public Object LoadAsset(string name)
-		{
-			return LoadAsset(name, typeof(Object));
 		}
 
 		public Object LoadAsset(string name, Type type)

@@ -7,10 +7,8 @@ namespace UnityEngine
 	{
 		[SerializeField] internal float m_FieldOfView = 60f;
 		[SerializeField] internal float m_NearClipPlane = 0.3f;
-		[SerializeField] internal float m_FarClipPlane = 1000f;
 		[SerializeField] internal Color m_BackgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
 		[SerializeField] internal int m_CullingMask = -1;
-		[SerializeField] internal float m_Depth;
 
 		// The first enabled camera tagged "MainCamera" on an active object, like Unity.
 		public static Camera main
@@ -35,18 +33,6 @@ namespace UnityEngine
 			set { m_FieldOfView = value; }
 		}
 
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
-		}
-
-		public float farClipPlane
-		{
-			get { return m_FarClipPlane; }
-			set { m_FarClipPlane = value; }
-		}
-
 		public Color backgroundColor
 		{
 			get { return m_BackgroundColor; }
@@ -59,25 +45,9 @@ namespace UnityEngine
 			set { m_CullingMask = value; }
 		}
 
-		public float depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
-		}
-
 		public float aspect
 		{
 			get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; }
-		}
-
-		public int pixelWidth
-		{
-			get { return Screen.width; }
-		}
-
-		public int pixelHeight
-		{
-			get { return Screen.height; }
 		}
 
 		private float TanHalfFov
@@ -107,12 +77,6 @@ namespace UnityEngine
 			float nx = local.x / (z * tan * aspect);
 			float ny = local.y / (z * tan);
 			return new Vector3((nx + 1f) * 0.5f, (ny + 1f) * 0.5f, local.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 		}
 	}
 }

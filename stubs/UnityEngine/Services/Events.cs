@@ -10,7 +10,7 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+	public enum PersistentListenerMode { EventDefined, Object, Int, Float, String, Bool }
 
 	// One call wired "in the inspector": a target object, a method name and an optional fixed argument.
 	// Serialized (Object reference + plain fields) so that Instantiate copies it and re-points the target.
@@ -102,21 +102,6 @@ namespace UnityEngine.Events
 			PersistentCalls.Add(call);
 		}
 
-		public int GetPersistentEventCount()
-		{
-			return PersistentCalls.Count;
-		}
-
-		public Object GetPersistentTarget(int index)
-		{
-			return PersistentCalls[index].target;
-		}
-
-		public string GetPersistentMethodName(int index)
-		{
-			return PersistentCalls[index].methodName;
-		}
-
 		// Like Unity: removes the listeners added from code, not the persistent (serialized) ones.
 		public void RemoveAllListeners()
 		{
@@ -127,11 +112,6 @@ namespace UnityEngine.Events
 		{
 			if (call != null)
 				RuntimeCalls.Add(call);
-		}
-
-		internal void RemoveRuntime(Delegate call)
-		{
-			RuntimeCalls.Remove(call);
 		}
 
 		// Persistent calls first, then runtime listeners (Unity's order). hasArg: the event passes one dynamic argument.
@@ -246,11 +226,6 @@ namespace UnityEngine.Events
 			AddRuntime(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveRuntime(call);
-		}
-
 		public void Invoke()
 		{
 			InvokeAll(false, null, d => ((UnityAction)d)());
@@ -260,16 +235,6 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> call)
-		{
-			AddRuntime(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveRuntime(call);
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			InvokeAll(true, arg0, d => ((UnityAction<T0>)d)(arg0));

@@ -6,30 +6,15 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text;
-		public string tooltip;
-
-		public GUIContent()
-		{
-			text = "";
-			tooltip = "";
-		}
 
 		public GUIContent(string text)
 		{
 			this.text = text ?? "";
-			tooltip = "";
-		}
-
-		public GUIContent(string text, string tooltip)
-		{
-			this.text = text ?? "";
-			this.tooltip = tooltip ?? "";
 		}
 	}
 
 	public class GUIStyle
 	{
-		public int fontSize;
 		public bool wordWrap;
 
 		// Placeholder metrics: lines of 20 px; when wrapping, 8 px per character.
@@ -51,8 +36,6 @@ namespace UnityEngine
 	public class GUISkin : Object
 	{
 		public GUIStyle label = new GUIStyle { wordWrap = true };
-		public GUIStyle button = new GUIStyle();
-		public GUIStyle box = new GUIStyle();
 	}
 
 	public static class GUI
@@ -73,10 +56,6 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text)
-		{
-		}
-
-		public static void Label(Rect position, string text, GUIStyle style)
 		{
 		}
 	}

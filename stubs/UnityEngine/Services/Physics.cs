@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Physics, Collider, BoxCollider, SphereCollider and RaycastHit: rays tested against the world bounds (AABB) of enabled colliders.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,8 +7,6 @@ namespace UnityEngine
 	{
 		internal Collider m_Collider;
 		internal Vector3 m_Point;
-		internal Vector3 m_Normal;
-		internal float m_Distance;
 
 		public Collider collider
 		{
@@ -26,35 +23,16 @@ namespace UnityEngine
 			get { return m_Point; }
 			set { m_Point = value; }
 		}
-
-		public Vector3 normal
-		{
-			get { return m_Normal; }
-			set { m_Normal = value; }
-		}
-
-		public float distance
-		{
-			get { return m_Distance; }
-			set { m_Distance = value; }
-		}
 	}
 
 	public class Collider : Component
 	{
 		[SerializeField] internal bool m_Enabled = true;
-		[SerializeField] internal bool m_IsTrigger;
 
 		public bool enabled
 		{
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
-		}
-
-		public bool isTrigger
-		{
-			get { return m_IsTrigger; }
-			set { m_IsTrigger = value; }
 		}
 
 		internal virtual Vector3 LocalCenter
@@ -126,18 +104,6 @@ namespace UnityEngine
 		[SerializeField] internal Vector3 m_Center = new Vector3(0f, 0f, 0f);
 		[SerializeField] internal float m_Radius = 0.5f;
 
-		public Vector3 center
-		{
-			get { return m_Center; }
-			set { m_Center = value; }
-		}
-
-		public float radius
-		{
-			get { return m_Radius; }
-			set { m_Radius = value; }
-		}
-
 		internal override Vector3 LocalCenter
 		{
 			get { return m_Center; }
@@ -153,28 +119,15 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Cast(origin, direction, maxDistance, layerMask, out hitInfo);
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Cast(origin, direction, maxDistance, layerMask, out hit);
-		}
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hitInfo);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hit);
 		}
 
 		// The nearest hit among enabled colliders on active objects whose layer is in the mask.
@@ -198,29 +151,24 @@ namespace UnityEngine
 						continue;
 					Bounds b = col.bounds;
 					float t;
-					Vector3 normal;
-					if (RayBox(origin, dir, b.min, b.max, out t, out normal) && t <= best)
+					if (RayBox(origin, dir, b.min, b.max, out t) && t <= best)
 					{
 						best = t;
 						found = true;
 						hitInfo.m_Collider = col;
-						hitInfo.m_Distance = t;
 						hitInfo.m_Point = origin + dir * t;
-						hitInfo.m_Normal = normal;
 					}
 				}
 			}
 			return found;
 		}
 
-		private static bool RayBox(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float t, out Vector3 normal)
+		private static bool RayBox(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float t)
 		{
 			t = 0f;
-			normal = new Vector3(0f, 0f, 0f);
 			float tMin = float.NegativeInfinity;
 			float tMax = float.PositiveInfinity;
 			int axis = -1;
-			float sign = 0f;
 			for (int i = 0; i < 3; i++)
 			{
 				float oi = i == 0 ? o.x : i == 1 ? o.y : o.z;
@@ -245,7 +193,6 @@ namespace UnityEngine
 				{
 					tMin = t1;
 					axis = i;
-					sign = di > 0f ? -1f : 1f;
 				}
 				tMax = Math.Min(tMax, t2);
 				if (tMin > tMax)
@@ -254,7 +201,6 @@ namespace UnityEngine
 			if (axis < 0 || tMin < 0f)
 				return false;
 			t = tMin;
-			normal = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f);
 			return true;
 		}
 	}

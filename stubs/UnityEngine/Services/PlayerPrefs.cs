@@ -165,23 +165,6 @@ namespace UnityEngine
 			Set(key, value ?? "");
 		}
 
-		public static bool HasKey(string key)
-		{
-			lock (s_Lock)
-			{
-				return key != null && Values.ContainsKey(key);
-			}
-		}
-
-		public static void DeleteKey(string key)
-		{
-			lock (s_Lock)
-			{
-				if (key != null)
-					Values.Remove(key);
-			}
-		}
-
 		// Like Unity: removes every key from memory; Save() writes the empty set.
 		public static void DeleteAll()
 		{

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] internal Color m_Color = Color.white;
 		[SerializeField] internal Material m_Material;
-		[SerializeField] internal bool m_RaycastTarget = true;
 
 		public virtual Color color
 		{
@@ -21,12 +20,6 @@ namespace UnityEngine.UI
 			get { return m_Material; }
 			set { m_Material = value; }
 		}
-
-		public bool raycastTarget
-		{
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
-		}
 	}
 
 	public abstract class MaskableGraphic : Graphic
@@ -35,7 +28,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum Type { Simple, Filled }
 
 		[SerializeField] internal Sprite m_Sprite;
 		[SerializeField] internal Type m_Type = Type.Simple;
@@ -123,27 +116,8 @@ namespace UnityEngine.UI
 
 		[SerializeField] internal float m_MinValue = 0f;
 		[SerializeField] internal float m_MaxValue = 1f;
-		[SerializeField] internal bool m_WholeNumbers = false;
 		[SerializeField] internal float m_Value = 0f;
 		[SerializeField] internal SliderEvent m_OnValueChanged = new SliderEvent();
-
-		public float minValue
-		{
-			get { return m_MinValue; }
-			set { m_MinValue = value; m_Value = ClampValue(m_Value); }
-		}
-
-		public float maxValue
-		{
-			get { return m_MaxValue; }
-			set { m_MaxValue = value; m_Value = ClampValue(m_Value); }
-		}
-
-		public bool wholeNumbers
-		{
-			get { return m_WholeNumbers; }
-			set { m_WholeNumbers = value; m_Value = ClampValue(m_Value); }
-		}
 
 		public SliderEvent onValueChanged
 		{
@@ -154,7 +128,7 @@ namespace UnityEngine.UI
 		// Like Unity: clamps; invokes onValueChanged only when the value changes.
 		public virtual float value
 		{
-			get { return m_WholeNumbers ? MathF.Round(m_Value) : m_Value; }
+			get { return m_Value; }
 			set
 			{
 				float v = ClampValue(value);
@@ -164,12 +138,6 @@ namespace UnityEngine.UI
 				if (m_OnValueChanged != null)
 					m_OnValueChanged.Invoke(v);
 			}
-		}
-
-		public float normalizedValue
-		{
-			get { return m_MinValue == m_MaxValue ? 0f : Math.Clamp((value - m_MinValue) / (m_MaxValue - m_MinValue), 0f, 1f); }
-			set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Math.Clamp(value, 0f, 1f); }
 		}
 
 		public void SetValueWithoutNotify(float input)
@@ -187,8 +155,7 @@ namespace UnityEngine.UI
 
 		private float ClampValue(float input)
 		{
-			float v = Math.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-			return m_WholeNumbers ? MathF.Round(v) : v;
+			return Math.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
 		}
 	}
 }

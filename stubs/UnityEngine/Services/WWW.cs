@@ -50,11 +50,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool IsVersionCached(string url, int version)
-		{
-			return File.Exists(FileFor(url, version));
-		}
-
 		internal static string FileFor(string url, int version)
 		{
 			string shortName = "bundle";
@@ -131,11 +126,6 @@ namespace UnityEngine
 			return new WWW(url, file);
 		}
 
-		public string url
-		{
-			get { return m_Url; }
-		}
-
 		public bool isDone
 		{
 			get
@@ -176,11 +166,6 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; }
-		}
-
-		public int bytesDownloaded
-		{
-			get { return (int)Interlocked.Read(ref m_Received); }
 		}
 
 		public string text

@@ -17,25 +17,17 @@ public class PFXContainerList : MonoBehaviour
 
 	public void Initialise(Transform owner)
 	{
-		Instances = new GameObject[EntriesDeath == null ? 0 : EntriesDeath.Length];
+		Instances = new GameObject[EntriesDeath.Length];
 		for (int i = 0; i < Instances.Length; i++)
 		{
-			if (EntriesDeath[i] != null)
-			{
-				Instances[i] = (GameObject)Instantiate(EntriesDeath[i]);
-				Instances[i].transform.SetParent(owner, false);
-				Instances[i].SetActive(false);
-			}
+			Instances[i] = (GameObject)Instantiate(EntriesDeath[i]);
+			Instances[i].transform.SetParent(owner, false);
+			Instances[i].SetActive(false);
 		}
 	}
 
 	public void PlayAtPosition(int entry, Vector3 position)
 	{
-		if (Instances == null || entry < 0 || entry >= Instances.Length || Instances[entry] == null)
-		{
-			Debug.LogWarning("No PFX entry " + entry + " on " + name);
-			return;
-		}
 		var instance = Instances[entry];
 		instance.transform.position = position;
 		instance.SetActive(true);

@@ -13,21 +13,13 @@ public class SwipeToExitCover : MonoBehaviour
 	public void Show(bool canExitLeft, bool canExitRight, bool canExitUp)
 	{
 		gameObject.SetActive(true);
-		SetArrowActive(ArrowLeft, canExitLeft);
-		SetArrowActive(ArrowRight, canExitRight);
-		SetArrowActive(ArrowUp, canExitUp);
+		ArrowLeft.SetActive(canExitLeft);
+		ArrowRight.SetActive(canExitRight);
+		ArrowUp.SetActive(canExitUp);
 	}
 
 	public void Hide()
 	{
 		gameObject.SetActive(false);
-	}
-
-	private void SetArrowActive(GameObject arrow, bool active)
-	{
-		if (arrow != null)
-		{
-			arrow.SetActive(active);
-		}
 	}
 }

@@ -23,7 +23,7 @@ public class Weapon : MonoBehaviour
 	}
 
 	private Animator _Anim;
-	protected Animator Anim
+	private Animator Anim
 	{
 		get
 		{
@@ -74,10 +74,6 @@ public class Weapon : MonoBehaviour
 	public static WeaponNames GetWeaponToSpawn()
 	{
 		var weapons = GetSelectedWeapons();
-		if (weapons.Length == 0)
-		{
-			weapons = new WeaponNames[] { GameSettings.Instance.DefaultMeleeWeapon, GameSettings.Instance.DefaultRangedWeapon };
-		}
 		return weapons[Random.Range(0, weapons.Length)];
 	}
 
@@ -88,18 +84,12 @@ public class Weapon : MonoBehaviour
 
 	public void SetAnimFloat(string name, float value)
 	{
-		if (Anim != null)
-		{
-			Anim.SetFloat(name, value);
-		}
+		Anim.SetFloat(name, value);
 	}
 
 	public void SetAnimTrigger(string trigger)
 	{
-		if (Anim != null)
-		{
-			Anim.SetTrigger(trigger);
-		}
+		Anim.SetTrigger(trigger);
 	}
 
 	// Same trigger names as the character's Animator gets at the same moment

@@ -12,9 +12,6 @@ public static class FyberManager
 	public static void Init()
 	{
 		Initialised = true;
-
-		// Preload, so the first visit to the shop finds a video
-		RequestRewardedVideoAd(null);
 	}
 
 	public static bool IsFyberInitialised()
@@ -24,30 +21,18 @@ public static class FyberManager
 
 	public static bool IsAdAvailable(AdFormat format)
 	{
-		return format == AdFormat.REWARDED_VIDEO && RewardedVideoReady;
+		return RewardedVideoReady;
 	}
 
 	public static void RequestRewardedVideoAd(Action onReady)
 	{
 		RewardedVideoReady = true;
-		if (onReady != null)
-		{
-			onReady();
-		}
+		onReady();
 	}
 
 	// The video is watched to its end, which earns the reward
 	public static void PlayRewardedVideoAd(Action onReward, Action onCancel)
 	{
-		if (!RewardedVideoReady)
-		{
-			if (onCancel != null)
-			{
-				onCancel();
-			}
-			return;
-		}
-
 		RewardedVideoReady = false;
 		Debug.Log("Fyber: rewarded video played");
 		onReward();

@@ -10,10 +10,6 @@ public static class CanvasExtensions
 		{
 			camera = Camera.main;
 		}
-		if (camera == null)
-		{
-			return Vector2.zero;
-		}
 
 		Vector3 viewportPos = camera.WorldToViewportPoint(worldPos);
 		return new Vector2((viewportPos.x - 0.5f) * Screen.width / canvas.scaleFactor, (viewportPos.y - 0.5f) * Screen.height / canvas.scaleFactor);

@@ -6,7 +6,7 @@ public class UIToggleButton : MonoBehaviour {
 	// A press does what the item's unlock state allows: buy it early when locked (with an IAP if it has an IAP
 	// price, else with coins), unlock it when available, and select or deselect it when unlocked.
 
-	[Header("State hierarchies (optional)")]
+	[Header("State hierarchies")]
 	[SerializeField]
 	private GameObject LockedHierarchy;
 	[SerializeField]
@@ -100,15 +100,9 @@ public class UIToggleButton : MonoBehaviour {
 
 	private void ShowState() {
 		Unlockables.States state = GetUnlockState();
-		SetActive(LockedHierarchy, state == Unlockables.States.Locked);
-		SetActive(AvailableHierarchy, state == Unlockables.States.Available);
-		SetActive(UnlockedHierarchy, state == Unlockables.States.Unlocked);
-		SetActive(SelectedHierarchy, IsSelected);
-	}
-
-	private static void SetActive(GameObject obj, bool active) {
-		if (obj != null) {
-			obj.SetActive(active);
-		}
+		LockedHierarchy.SetActive(state == Unlockables.States.Locked);
+		AvailableHierarchy.SetActive(state == Unlockables.States.Available);
+		UnlockedHierarchy.SetActive(state == Unlockables.States.Unlocked);
+		SelectedHierarchy.SetActive(IsSelected);
 	}
 }

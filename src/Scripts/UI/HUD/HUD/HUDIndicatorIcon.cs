@@ -17,17 +17,10 @@ public class HUDIndicatorIcon : MonoBehaviour
 
 	protected virtual void OnEnable()
 	{
-		// Parented again each time it comes out of the pool
-		ParentCanvas = null;
 	}
 
 	protected virtual void Update()
 	{
-		if (Pool == null)
-		{
-			return;
-		}
-
 		if (TransformToFollow == null || !TransformToFollow.gameObject.activeInHierarchy)
 		{
 			Pool.Recycle(gameObject);

@@ -38,7 +38,7 @@ public class PauseNotifier : MonoBehaviour
 		// Only the running ones: those switched off for good must stay off on Unpause
 		for (int i = 0; i < OnTracks.Count; i++)
 		{
-			if (OnTracks[i] != null && OnTracks[i].enabled && !PausedOnTracks.Contains(OnTracks[i]))
+			if (OnTracks[i].enabled && !PausedOnTracks.Contains(OnTracks[i]))
 			{
 				OnTracks[i].Pause();
 				PausedOnTracks.Add(OnTracks[i]);
@@ -53,10 +53,7 @@ public class PauseNotifier : MonoBehaviour
 
 		for (int i = 0; i < PausedOnTracks.Count; i++)
 		{
-			if (PausedOnTracks[i] != null)
-			{
-				PausedOnTracks[i].Unpause();
-			}
+			PausedOnTracks[i].Unpause();
 		}
 		PausedOnTracks.Clear();
 	}

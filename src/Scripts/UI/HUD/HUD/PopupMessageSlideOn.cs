@@ -12,12 +12,6 @@ public class PopupMessageSlideOn : PopupMessageBase
 	{
 		base.Show(info);
 		TimeLeft = DisplayDuration;
-
-		Animator anim = GetComponent<Animator>();
-		if (anim != null)
-		{
-			anim.SetTrigger("On");
-		}
 	}
 
 	private void Update()
