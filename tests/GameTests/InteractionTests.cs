@@ -1,5 +1,4 @@
-// J18-J22 and the in-run part of J23: cover, QTE, gesture-prompt door, bullet-time jump, cutscenes and camera offsets,
-// tutorial popups, each met in a run started with the Play button and played with the player's swipes and taps.
+// J18-J22: cover, QTE, gesture-prompt door, bullet-time jump, cutscenes and camera offsets, each met in a run started with the Play button and played with the player's swipes and taps.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -128,30 +127,6 @@ public class InteractionTests
 			Assert.True(Until(() => Shows("camera: third person"), 6f));
 			Assert.False(PlayerCamera.Instance.IsInFirstPerson());
 			Assert.True(Until(() => PlayerCamera.Instance.IsInFirstPerson(), 5f));
-		}
-	}
-
-	[Fact]
-	public void J23_TutorialPopupsShowTheirTextAndWaitForTheirGesture()
-	{
-		using (GameBoot game = new GameBoot().Boot())
-		{
-			Assert.True(Commands.Click("Button_Play"));
-			Assert.True(Until(() => Shows("MainText: SWIPE LEFT TO CHANGE LANE"), 15f));
-			Assert.Contains("gesture: SwipeLeft", Commands.Screen());
-			Assert.True(Until(() => Time.timeScale == 0f, 0.5f));
-			float z = Player.Instance.transform.position.z;
-
-			Commands.Swipe("right");
-			Engine.Run(1f);
-			Assert.Contains("MainText: SWIPE LEFT TO CHANGE LANE", Commands.Screen());
-			Assert.Equal(z, Player.Instance.transform.position.z, 2);
-
-			Commands.Swipe("left");
-			Assert.True(Until(() => !Shows("SWIPE LEFT TO CHANGE LANE"), 3f));
-			Assert.Equal(1f, Time.timeScale);
-			Assert.True(Until(() => Player.Instance.transform.position.x < -1.4f, 2f));
-			Assert.True(Until(() => Shows("MainText: SWIPE RIGHT TO CHANGE LANE"), 5f));
 		}
 	}
 

@@ -164,6 +164,12 @@ public class RunTests
 				float z = Player.Instance.transform.position.z;
 				Engine.Run(1f);
 				Assert.Equal(z, Player.Instance.transform.position.z);
+				if (i == 0)
+				{
+					Commands.Swipe("right");
+					Engine.Run(0.5f);
+					Assert.Contains(texts[i], Commands.Screen());
+				}
 
 				Commands.Swipe(swipes[i]);
 				Engine.Run(0.5f);
