@@ -1,4 +1,5 @@
-// J18-J22: cover, QTE, gesture-prompt door, bullet-time jump, cutscenes and camera offsets, each met in a run started with the Play button and played with the player's swipes and taps.
+// J18-J22: cover, QTE, gesture-prompt door, bullet-time jump, cutscenes and camera offsets, each met in a run
+// started with the Play button and played with the player's swipes and taps.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
