@@ -307,33 +307,17 @@ public class CombatTests
 	// as the level designers' lists would, until disposed
 	sealed class Track : IDisposable
 	{
-		readonly List<Action> restore = new List<Action>();
+		readonly Action restore;
 
 		public Track(string name, Action<GameObject> first, Action<GameObject> rest = null)
 		{
-			GameObject firstPattern = Levels.Pattern("Test_" + name + "_First", first);
-			GameObject restPattern = Levels.Pattern("Test_" + name + "_Rest", rest ?? (p => { }));
-			foreach (LevelManager.Environments e in Enum.GetValues(typeof(LevelManager.Environments)))
-			{
-				GameObject level = Levels.Provide("Level_" + e);
-				EndlessMode endless = level != null ? level.GetComponent<EndlessMode>() : null;
-				if (endless == null)
-					continue;
-				foreach (EndlessMode.EndlessKitData data in endless.endlessKitData)
-				{
-					EndlessMode.EndlessKitData d = data;
-					List<GameObject> intro = d.onTrackPatternsIntro, easy = d.onTrackPatternsEasy, medium = d.onTrackPatternsMedium, hard = d.onTrackPatternsHard;
-					restore.Add(() => { d.onTrackPatternsIntro = intro; d.onTrackPatternsEasy = easy; d.onTrackPatternsMedium = medium; d.onTrackPatternsHard = hard; });
-					d.onTrackPatternsIntro = new List<GameObject> { firstPattern };
-					d.onTrackPatternsEasy = d.onTrackPatternsMedium = d.onTrackPatternsHard = new List<GameObject> { restPattern };
-				}
-			}
+			restore = GameBoot.Patterns(Levels.Pattern("Test_" + name + "_First", first),
+				Levels.Pattern("Test_" + name + "_Rest", rest ?? (p => { })));
 		}
 
 		public void Dispose()
 		{
-			foreach (Action a in restore)
-				a();
+			restore();
 		}
 	}
 }

@@ -42,6 +42,25 @@ public sealed class GameBoot : IDisposable
 		return this;
 	}
 
+	// Makes first the pattern of every level's first endless kits and rest (when given) that of the later ones, as the
+	// level designers' lists would; the action returned puts the lists back
+	public static Action Patterns(GameObject first, GameObject rest = null)
+	{
+		List<Action> restore = new List<Action>();
+		foreach (LevelManager.Environments e in Enum.GetValues(typeof(LevelManager.Environments)))
+		{
+			foreach (EndlessMode.EndlessKitData d in Levels.Provide("Level_" + e).GetComponent<EndlessMode>().endlessKitData)
+			{
+				List<GameObject> intro = d.onTrackPatternsIntro, easy = d.onTrackPatternsEasy, medium = d.onTrackPatternsMedium, hard = d.onTrackPatternsHard;
+				restore.Add(() => { d.onTrackPatternsIntro = intro; d.onTrackPatternsEasy = easy; d.onTrackPatternsMedium = medium; d.onTrackPatternsHard = hard; });
+				d.onTrackPatternsIntro = new List<GameObject> { first };
+				if (rest != null)
+					d.onTrackPatternsEasy = d.onTrackPatternsMedium = d.onTrackPatternsHard = new List<GameObject> { rest };
+			}
+		}
+		return () => restore.ForEach(undo => undo());
+	}
+
 	public bool Logged(string text)
 	{
 		return Log.Exists(line => line.Contains(text));

@@ -175,26 +175,11 @@ public class InteractionTests
 	sealed class Run : IDisposable
 	{
 		public readonly GameBoot Game = new GameBoot();
-		readonly List<Action> restore = new List<Action>();
+		readonly Action restore;
 
 		public Run(GameObject pattern, GameObject next = null)
 		{
-			foreach (LevelManager.Environments e in Enum.GetValues(typeof(LevelManager.Environments)))
-			{
-				GameObject level = Levels.Provide("Level_" + e);
-				EndlessMode endless = level != null ? level.GetComponent<EndlessMode>() : null;
-				if (endless == null)
-					continue;
-				foreach (EndlessMode.EndlessKitData data in endless.endlessKitData)
-				{
-					EndlessMode.EndlessKitData d = data;
-					List<GameObject> intro = d.onTrackPatternsIntro, easy = d.onTrackPatternsEasy;
-					restore.Add(() => { d.onTrackPatternsIntro = intro; d.onTrackPatternsEasy = easy; });
-					d.onTrackPatternsIntro = new List<GameObject> { pattern };
-					if (next != null)
-						d.onTrackPatternsEasy = new List<GameObject> { next };
-				}
-			}
+			restore = GameBoot.Patterns(pattern, next);
 			PlayerPrefs.SetInt("FTUETutorialFinished", 1);
 			Game.Boot();
 			Assert.True(Commands.Click("Button_Play"));
@@ -202,8 +187,7 @@ public class InteractionTests
 
 		public void Dispose()
 		{
-			foreach (Action a in restore)
-				a();
+			restore();
 			Game.Dispose();
 		}
 	}
