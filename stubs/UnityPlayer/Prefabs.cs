@@ -204,7 +204,7 @@ public static class Prefabs
 			Build.Set(button, "NewTag", Build.Child(go, "NewTag", false));
 			Scenes.WireToggleButton(button);
 			Build.Set(button, "CostText", Build.Add<Text>(Build.Child(go, "CostText")));
-			Build.Set(button, "ObjectiveSetUnlockText", Build.Add<Text>(Build.Child(go, "ObjectiveSetUnlockText")));
+			Build.Set(button, "ObjectiveSetUnlockText", Build.Add<Text>(Build.Child((GameObject)Build.Get(button, "LockedHierarchy"), "ObjectiveSetUnlockText")));
 			return go;
 		});
 	}
@@ -225,7 +225,7 @@ public static class Prefabs
 			// The store's price, shown while locked; the placeholder asks the store for it (HasIAPEarlyUnlock)
 			GameObject locked = (GameObject)Build.Get(button, "LockedHierarchy");
 			Build.Set(button, "IAPCostText", Scenes.Label(locked, "IAPCostText", "$0.99"));
-			Build.Set(button, "ObjectivesUntilAvailableText", Build.Add<Text>(Build.Child(go, "ObjectivesUntilAvailableText")));
+			Build.Set(button, "ObjectivesUntilAvailableText", Build.Add<Text>(Build.Child(locked, "ObjectivesUntilAvailableText")));
 			return go;
 		});
 	}

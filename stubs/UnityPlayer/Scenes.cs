@@ -117,7 +117,8 @@ public static class Scenes
 		GameObject level = Build.Root("LevelManager");
 		Build.Add<PlayAudio>(level);
 		Build.Add<StopAudio>(level);
-		levelManager = Build.Add<LevelManager>(level, "TutorialLevel", OtaServer.TutorialLevel);
+		levelManager = Build.Add<LevelManager>(level, "TutorialLevel", OtaServer.TutorialLevel,
+			"TutorialEnvironment", LevelManager.Environments.Wilderness, "TutorialCharacter", Player.Characters.Santanico);
 
 		GameObject player = Build.Root("Player");
 		WirePlayer(player);
@@ -544,7 +545,9 @@ public static class Scenes
 		Label(getReady, "GetReadyText", "GET READY");
 		Build.Set(hud, "GetReadyScript", Build.Add<HUDGetReady>(getReady));
 		GameObject pause = UI(main, "PauseButton");
-		Button(pause, "Button_Pause", panelManager, "EnableScreen", PanelID.Pause).onClick.AddPersistentListener(getReady.GetComponent<PauseNotifier>(), "Pause");
+		Button pauseButton = Button(pause, "Button_Pause", panelManager, "EnableScreen", PanelID.Pause);
+		pauseButton.onClick.AddPersistentListener(getReady.GetComponent<PauseNotifier>(), "Pause");
+		Build.Add<DisableInTutorial>(pauseButton.gameObject);
 		Build.Set(hud, "PauseButtonHierarchy", pause);
 
 		Build.Set(hud, "RangeAttackIndicatorPrefab", Indicator<HUDIndicatorIcon>("HUD_RangeAttackIndicator"));
@@ -594,8 +597,10 @@ public static class Scenes
 		Build.Set(comboScript, "m_animator", Build.Add<Animator>(comboAnim));
 		Build.Set(comboScript, "m_comboText", Label(comboAnim, "ComboText", ""));
 		GameObject comboCoins = UI(main, "ComboCoins");
+		Animator comboCoinsAnim = Build.Add<Animator>(comboCoins, "m_DefaultState", "Idle");
+		comboCoinsAnim.AddClip("Idle", 0f, "ResetCashText");
 		Build.Add<HUDComboCoins>(comboCoins,
-			"m_animator", Build.Add<Animator>(comboCoins),
+			"m_animator", comboCoinsAnim,
 			"m_text", Label(comboCoins, "ComboCoinsText", "+0"));
 
 		Build.Add<HUDCharacterName>(Label(main, "CharacterName", "").gameObject);

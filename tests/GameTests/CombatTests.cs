@@ -125,6 +125,7 @@ public class CombatTests
 			int paid = Stat(GameStats.Ints.CoinsCollected);
 			Assert.True(paid >= 5);
 			Assert.Equal(coins + paid, Inventory.Currencies.Get(Inventory.CurrencyTypes.Coins));
+			Assert.Contains("ComboCoinsText: +" + paid, Commands.Screen());
 		}
 	}
 
@@ -193,7 +194,7 @@ public class CombatTests
 
 			Assert.True(RunUntil(() => Me.CurrentHealth == 80));
 			Engine.Run(1f);
-			Assert.Contains("HealthBar/Bar: bar 0.7", Commands.Screen());
+			Assert.Contains("HealthBar/Bar: bar 0.80", Commands.Screen());
 		}
 	}
 
@@ -290,7 +291,7 @@ public class CombatTests
 
 			Assert.True(RunUntil(() => Me.CurrentHealth == 60));
 			Engine.Run(0.5f);
-			Assert.Contains("HealthBar/Bar: bar 0.64", Commands.Screen());
+			Assert.Contains("HealthBar/Bar: bar 0.60", Commands.Screen());
 			Assert.True(RunUntil(() => Me.IsDead()));
 			Assert.Equal(120, Stat(GameStats.Ints.DamageTaken));
 			Assert.True(game.Logged("Upsight event RunInfo.Death.Kit"));

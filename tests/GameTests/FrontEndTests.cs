@@ -80,6 +80,7 @@ public class FrontEndTests : IDisposable
 			Assert.Contains("CurrentCharacterName: Seth Gecko", Commands.Screen());
 
 			Assert.True(Commands.Click("Button_Characters"));
+			Assert.DoesNotContain(Commands.Screen().Split('\n'), l => l.Contains("Character_Seth/") && l.Contains("OBJECTIVE SET"));
 			Assert.Contains("Character_Kate/Locked/IAPCostText: $1.99", Commands.Screen());
 			Assert.True(Commands.Click("Character_Kate"));
 			Assert.True(PopupShows("PURCHASE FAILED!"));
@@ -142,6 +143,8 @@ public class FrontEndTests : IDisposable
 			Assert.True(Commands.Click("Button_Play"));   // the run uses it up until tomorrow
 			Assert.NotEqual("", PlayerPrefs.GetString("DailyPerkLastUsedDay"));
 			Assert.False(Perks.IsDailyPerkAvailable());
+			Engine.Run(1f);
+			Assert.Contains("ComboCoinsText: +0", Commands.Screen());   // the run counts only the coins it gains
 		}
 	}
 
@@ -231,6 +234,7 @@ public class FrontEndTests : IDisposable
 			Assert.True(Commands.Click("Button_Shop"));
 			Assert.True(Commands.Click("Button_WatchAd"));
 			Assert.Equal(500, Coins);
+			Assert.Equal(500, PlayerPrefs.GetInt(CoinsKey));
 			Assert.True(PopupShows("You've been awarded 500 Blood Money!"));
 			Assert.True(game.Logged("Upsight event Ad_Reward {Coins=500}"));
 			Assert.True(Commands.Click("Button_OK"));
@@ -264,24 +268,31 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void J36_QuitFromThePauseMenuSavesAndReloadsTheGameScene()
 	{
-		using (GameBoot game = Start(0, () => PlayerPrefs.SetInt("FTUETutorialFinished", 1)))
+		Action restore = GameBoot.Patterns(Levels.Pattern("Test_J36", p => Combat.Coins(p, 0, 10f, 3)));
+		try
 		{
-			Assert.True(Commands.Click("Button_Shop"));
-			Assert.True(Commands.Click("Button_WatchAd"));   // 500 coins, not saved yet
-			Assert.True(Commands.Click("Button_OK"));
-			Assert.True(Commands.Click("Button_Back"));
-			Assert.True(Commands.Click("Button_Play"));
-			Engine.Run(5f);
-			PanelManager before = PanelManager.Instance;
-			Assert.True(Commands.Click("Button_Pause"));
-			Assert.True(Commands.Click("Button_Quit"));
-			Engine.Run(0.5f);
+			using (GameBoot game = Start(0, () => PlayerPrefs.SetInt("FTUETutorialFinished", 1)))
+			{
+				Assert.True(Commands.Click("Button_Play"));
+				for (int i = 0; i < 2000 && Coins < 30; i++)   // coins picked up on the run, not saved yet
+					Engine.Frame();
+				Assert.Equal(30, Coins);
+				Assert.Equal(0, PlayerPrefs.GetInt(CoinsKey));
+				PanelManager before = PanelManager.Instance;
+				Assert.True(Commands.Click("Button_Pause"));
+				Assert.True(Commands.Click("Button_Quit"));
+				Engine.Run(0.5f);
 
-			Assert.False(ReferenceEquals(before, PanelManager.Instance));
-			Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainNav));
-			Assert.Equal(1f, Time.timeScale);
-			Assert.Equal(500, PlayerPrefs.GetInt(CoinsKey));
-			Assert.Equal(500, Coins);
+				Assert.False(ReferenceEquals(before, PanelManager.Instance));
+				Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainNav));
+				Assert.Equal(1f, Time.timeScale);
+				Assert.Equal(30, PlayerPrefs.GetInt(CoinsKey));
+				Assert.Equal(30, Coins);
+			}
+		}
+		finally
+		{
+			restore();
 		}
 	}
 }

@@ -67,6 +67,7 @@ public class InteractionTests
 			Assert.True(run.Game.Logged("Audio: QTE_Pass"));
 			Assert.Equal(1, Ints(GameStats.Ints.Kills));
 			Assert.Equal(1, Ints(GameStats.Ints.KillsHeavy));
+			Assert.Contains("HealthBar/Bar: bar 0.65", Commands.Screen());
 			// Put back on the track past the vampire (its LocatorSnapEnd, 6 m past where the player stood), running
 			float z = Player.Instance.transform.position.z;
 			Engine.Run(0.5f);
@@ -93,6 +94,7 @@ public class InteractionTests
 			Assert.True(Until(() => Ints(GameStats.Ints.DamageTaken) == 40, 3f));
 			Assert.Equal(1, Ints(GameStats.Ints.DoorBashes));
 			Assert.True(run.Game.Logged("Audio: QTE_Fail"));
+			Assert.True(Until(() => Shows("camera: first person") && Shows("buttons: Button_Pause"), 8f));
 		}
 	}
 

@@ -161,6 +161,7 @@ public class RunTests
 			{
 				Assert.True(RunUntil(() => Time.timeScale == 0f, 10f));
 				Assert.Contains(texts[i], Commands.Screen());
+				Assert.DoesNotContain("Button_Pause", Commands.Screen());
 				float z = Player.Instance.transform.position.z;
 				Engine.Run(1f);
 				Assert.Equal(z, Player.Instance.transform.position.z);
@@ -185,6 +186,8 @@ public class RunTests
 			Assert.True(FTUEManager.IsTutorialFinished());
 			Assert.True(game.Logged("Upsight event FTUE.Complete"));
 			Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainNav));
+			Assert.Contains("CurrentEnvironmentName: WILDERNESS", Commands.Screen());
+			Assert.Contains("CurrentCharacterName: Santanico Pandemonium", Commands.Screen());
 		}
 	}
 

@@ -53,6 +53,7 @@ public class UIWatchAdForCoins : MonoBehaviour
     public void Reward()
     {
         Inventory.Currencies.Add(Inventory.CurrencyTypes.Coins, rewardAmount);
+        Inventory.Save();
         Dictionary<string, object> coins = new Dictionary<string, object>();
         coins.Add("Coins", rewardAmount);
         UpsightHandler.TrackEvent("Ad_Reward", coins);

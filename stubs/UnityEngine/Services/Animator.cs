@@ -53,6 +53,9 @@ namespace UnityEngine
 
 		[SerializeField] internal List<PlaceholderClip> m_Clips = new List<PlaceholderClip>();
 		[SerializeField] internal AnimatorUpdateMode m_UpdateMode;
+		// The controller's default state: Unity plays it each time the Animator becomes active
+		[SerializeField] internal string m_DefaultState;
+		private int m_LastUpdateFrame = -2;
 
 		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		private readonly HashSet<string> m_Triggers = new HashSet<string>();
@@ -173,6 +176,9 @@ namespace UnityEngine
 
 		internal override void EngineUpdate()
 		{
+			if (m_DefaultState != null && Time.frameCount != m_LastUpdateFrame + 1)
+				StartState(m_DefaultState, 0f);
+			m_LastUpdateFrame = Time.frameCount;
 			Advance((m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * m_Speed);
 		}
 

@@ -3931,7 +3931,7 @@ public class Player : MonoBehaviour
 							InteractOnTrack.StartExitCameraAfterDelay(GameSettings.Instance.GesPrExitCameraDelay);
 						}
 					} else {
-						if (Perks.Get(Perks.Types.Shield))
+						if (Perks.Get(Perks.Types.Shield) || CurrentHealth > SceneryDamage)
 						{
 							InteractOnTrack.StartExitCameraAfterDelay(GameSettings.Instance.GesPrExitCameraDelay);
 						}

@@ -155,7 +155,7 @@ public class HUD : MonoBehaviour
         HideUpcomingGestureIndicator();
         HideTapIndicator();
 
-        MainHealthBar.SetValue(1f);
+        MainHealthBar.SetValue(Player.Instance.GetHealthPercent());
         MainHealthBar.ShowShield(Perks.Get(Perks.Types.Shield));
     }
     public void ShowQTEView()

@@ -20,7 +20,7 @@ public class HUDHealthBar : MonoBehaviour
         float start = bar.fillAmount;
         for (int i = 0; i < 10; ++i)
         {
-            SetValue(Mathf.Lerp(start, target, i * 0.1f));
+            SetValue(Mathf.Lerp(start, target, (i + 1) * 0.1f));
             yield return new WaitForFixedUpdate();
         }
     }
