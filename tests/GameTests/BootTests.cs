@@ -13,6 +13,8 @@ public class BootTests
 			Assert.Equal("Game", SceneManager.GetActiveScene().name);
 			Assert.True(game.Logged("/iOS/weapons downloaded"));
 			Assert.True(game.Logged("Upsight event OTA.Complete"));
+			Assert.True(game.Logged("Upsight init"));
+			Assert.True(game.Logged("AppsFlyer init com.example.game"));
 			Assert.Equal(1, PlayerPrefs.GetInt("OTALoaded_3"));
 			Assert.Equal(Unlockables.States.Unlocked, Unlockables.Characters.GetState(Player.Characters.Santanico));
 			string screen = Commands.Screen();

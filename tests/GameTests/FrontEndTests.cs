@@ -1,5 +1,7 @@
 // J4-J7, J23, J28-J30, J33, J36: the front end, driven through the buttons, sliders and back key a player uses.
 using System;
+using System.Collections;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,11 +19,13 @@ public class FrontEndTests : IDisposable
 
 	static int Coins { get { return Inventory.Currencies.Get(Inventory.CurrencyTypes.Coins); } }
 
-	// A new player with some coins saved; the store stand-in set up by the test first (it answers unpaid by default)
+	// A new player with some coins saved, and no store prices yet; the store stand-in set up by the test first (it answers
+	// unpaid by default)
 	static GameBoot Start(int coins, Action beforeBoot = null)
 	{
 		Perks.Reset();
 		IAP.ClearTestState();
+		((IDictionary)typeof(IAPCosts).GetField("database", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		GameBoot game = new GameBoot();
 		PlayerPrefs.SetInt(CoinsKey, coins);
 		if (beforeBoot != null)
@@ -65,9 +69,23 @@ public class FrontEndTests : IDisposable
 	}
 
 	[Fact]
-	public void J5_CharacterSelectBuysWithCoinsSelectsAndAnUnpaidIAPFails()
+	public void J5_ALockedCharacterShowsItsStorePriceAndAnUnpaidIAPLeavesItLockedAndTheCoins()
 	{
-		using (GameBoot game = Start(1500, () => IAP.AddTestProduct("character_kate", "$1.99", "USD")))
+		using (GameBoot game = Start(1500))
+		{
+			Assert.True(Commands.Click("Button_Characters"));
+			Assert.Contains("Character_Kate/Locked/IAPCostText: $1.99", Commands.Screen());
+			Assert.True(Commands.Click("Character_Kate"));
+			Assert.True(PopupShows("PURCHASE FAILED!"));
+			Assert.Equal(Unlockables.States.Locked, Unlockables.Characters.GetState(Player.Characters.Kate));
+			Assert.Equal(1500, Coins);
+		}
+	}
+
+	[Fact]
+	public void J5_OfflineCharacterSelectBuysWithCoinsAndSelects()
+	{
+		using (GameBoot game = Start(1500, IAP.SetTestOffline))
 		{
 			Assert.True(Commands.Click("Button_Characters"));
 			Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<UIToggleButtonCharacterSelect>().Length);
@@ -81,12 +99,6 @@ public class FrontEndTests : IDisposable
 
 			Assert.True(Commands.Click("Button_Characters"));
 			Assert.DoesNotContain(Commands.Screen().Split('\n'), l => l.Contains("Character_Seth/") && l.Contains("OBJECTIVE SET"));
-			Assert.Contains("Character_Kate/Locked/IAPCostText: $1.99", Commands.Screen());
-			Assert.True(Commands.Click("Character_Kate"));
-			Assert.True(PopupShows("PURCHASE FAILED!"));
-			Assert.Equal(Unlockables.States.Locked, Unlockables.Characters.GetState(Player.Characters.Kate));
-			Assert.True(Commands.Click("Button_OK"));
-
 			Assert.True(Commands.Click("Character_Richie"));   // no coins left: the shop opens
 			Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.IAP));
 		}
@@ -208,6 +220,7 @@ public class FrontEndTests : IDisposable
 			Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.IAP));
 			Assert.Equal(IAPManager.productIDs.Length, FromDuskUIManager.Instance.IAPController.transform.childCount);
 			Assert.Contains("IAP_coins_1000/ItemName: Pile of Blood Money", Commands.Screen());
+			Assert.Contains("IAP_coins_1000/Price: $0.99", Commands.Screen());
 
 			Assert.True(Commands.Click("IAP_coins_1000"));
 			Assert.True(PopupShows("PURCHASE FAILED!"));
@@ -220,9 +233,24 @@ public class FrontEndTests : IDisposable
 			Assert.True(PopupShows("PURCHASE SUCCESSFUL!"));
 			Assert.Equal(1000, Coins);
 			Assert.Equal(1000, PlayerPrefs.GetInt(CoinsKey));
+			Assert.True(game.Logged("AppsFlyer event af_purchase {af_currency=USD, af_revenue=$0.99, af_quantity=1}"));
 			Assert.True(Commands.Click("Button_OK"));
 			Assert.True(Commands.Click("IAP_character_seth"));
 			Assert.Equal(Unlockables.States.Unlocked, Unlockables.Characters.GetState(Player.Characters.Seth));
+		}
+	}
+
+	[Fact]
+	public void J29_TheAndroidRestoreUnlocksAWeaponOrCharacterTheStoreStillHoldsAndConsumesIt()
+	{
+		GooglePurchase katana = new GooglePurchase { productId = "weapon_katana", developerPayload = "consume" };
+		GooglePurchase kate = new GooglePurchase { productId = "character_kate" };
+		using (GameBoot game = Start(0, () => IAP.androidPurchasedItems.AddRange(new[] { katana, kate })))
+		{
+			Assert.Equal(Unlockables.States.Unlocked, Unlockables.Weapons.GetState(Weapon.WeaponNames.Katana));
+			Assert.Equal(1, Inventory.WeaponLevels.Get(Weapon.WeaponNames.Katana));
+			Assert.Equal(Unlockables.States.Unlocked, Unlockables.Characters.GetState(Player.Characters.Kate));
+			Assert.Equal(new[] { kate }, IAP.androidPurchasedItems);
 		}
 	}
 

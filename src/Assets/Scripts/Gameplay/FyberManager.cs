@@ -1,16 +1,17 @@
 using System;
 using FyberPlugin;
-using UnityEngine;
 
-// The game's wrapper over the Fyber SDK: rewarded videos that pay coins.
-// The stand-in network always has a video: a request makes one ready at once.
+// The game's wrapper over the Fyber SDK: rewarded videos that pay coins (UIWatchAdForCoins grants them).
 public static class FyberManager
 {
+	private const string AppId = "YOUR_FYBER_APP_ID";
+
 	private static bool Initialised;
-	private static bool RewardedVideoReady;
+	private static Ad RewardedVideo;
 
 	public static void Init()
 	{
+		Fyber.Start(AppId);
 		Initialised = true;
 	}
 
@@ -21,20 +22,29 @@ public static class FyberManager
 
 	public static bool IsAdAvailable(AdFormat format)
 	{
-		return RewardedVideoReady;
+		return RewardedVideo != null;
 	}
 
 	public static void RequestRewardedVideoAd(Action onReady)
 	{
-		RewardedVideoReady = true;
-		onReady();
+		Fyber.RequestRewardedVideo(ad =>
+		{
+			RewardedVideo = ad;
+			onReady();
+		});
 	}
 
-	// The video is watched to its end, which earns the reward
+	// A video watched to its end earns the reward
 	public static void PlayRewardedVideoAd(Action onReward, Action onCancel)
 	{
-		RewardedVideoReady = false;
-		Debug.Log("Fyber: rewarded video played");
-		onReward();
+		Ad ad = RewardedVideo;
+		RewardedVideo = null;
+		ad.Start(completed =>
+		{
+			if (completed)
+				onReward();
+			else
+				onCancel();
+		});
 	}
 }
