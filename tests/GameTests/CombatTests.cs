@@ -303,22 +303,4 @@ public class CombatTests
 		}
 		Perks.Reset();
 	}
-
-	// Makes first the pattern of the first endless kit of every level and rest (or an empty one) that of every later kit,
-	// as the level designers' lists would, until disposed
-	sealed class Track : IDisposable
-	{
-		readonly Action restore;
-
-		public Track(string name, Action<GameObject> first, Action<GameObject> rest = null)
-		{
-			restore = GameBoot.Patterns(Levels.Pattern("Test_" + name + "_First", first),
-				Levels.Pattern("Test_" + name + "_Rest", rest ?? (p => { })));
-		}
-
-		public void Dispose()
-		{
-			restore();
-		}
-	}
 }

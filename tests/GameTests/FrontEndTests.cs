@@ -296,31 +296,24 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void J36_QuitFromThePauseMenuSavesAndReloadsTheGameScene()
 	{
-		Action restore = GameBoot.Patterns(Levels.Pattern("Test_J36", p => Combat.Coins(p, 0, 10f, 3)));
-		try
+		using (Track track = new Track("J36", p => Combat.Coins(p, 0, 10f, 3)))
+		using (GameBoot game = Start(0, () => PlayerPrefs.SetInt("FTUETutorialFinished", 1)))
 		{
-			using (GameBoot game = Start(0, () => PlayerPrefs.SetInt("FTUETutorialFinished", 1)))
-			{
-				Assert.True(Commands.Click("Button_Play"));
-				for (int i = 0; i < 2000 && Coins < 30; i++)   // coins picked up on the run, not saved yet
-					Engine.Frame();
-				Assert.Equal(30, Coins);
-				Assert.Equal(0, PlayerPrefs.GetInt(CoinsKey));
-				PanelManager before = PanelManager.Instance;
-				Assert.True(Commands.Click("Button_Pause"));
-				Assert.True(Commands.Click("Button_Quit"));
-				Engine.Run(0.5f);
+			Assert.True(Commands.Click("Button_Play"));
+			for (int i = 0; i < 2000 && Coins < 30; i++)   // coins picked up on the run, not saved yet
+				Engine.Frame();
+			Assert.Equal(30, Coins);
+			Assert.Equal(0, PlayerPrefs.GetInt(CoinsKey));
+			PanelManager before = PanelManager.Instance;
+			Assert.True(Commands.Click("Button_Pause"));
+			Assert.True(Commands.Click("Button_Quit"));
+			Engine.Run(0.5f);
 
-				Assert.False(ReferenceEquals(before, PanelManager.Instance));
-				Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainNav));
-				Assert.Equal(1f, Time.timeScale);
-				Assert.Equal(30, PlayerPrefs.GetInt(CoinsKey));
-				Assert.Equal(30, Coins);
-			}
-		}
-		finally
-		{
-			restore();
+			Assert.False(ReferenceEquals(before, PanelManager.Instance));
+			Assert.True(PanelManager.Instance.IsScreenEnabled(PanelID.MainNav));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(30, PlayerPrefs.GetInt(CoinsKey));
+			Assert.Equal(30, Coins);
 		}
 	}
 }
