@@ -109,23 +109,30 @@ public class CombatTests
 	[Fact]
 	public void J12_KillsInQuickSuccessionCountUpTheComboAndPayComboCoins()
 	{
-		using (Track track = new Track("J12", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Pistols); Combat.EnemyRow(p, 0, 22f, 3, 3f); }))
+		using (Track track = new Track("J12", p => { Combat.WeaponsAcross(p, 3f, Weapon.WeaponNames.Pistols); Combat.EnemyRow(p, 0, 22f, 3, 3f); },
+			p => Combat.Enemy(p, 0, 29f, 0f)))
 		using (GameBoot game = Play(track))
 		{
-			int coins = Inventory.Currencies.Get(Inventory.CurrencyTypes.Coins);
-			EnemyWithin(20f);
-			Assert.True(RunUntil(() =>
+			// Shoots every enemy that comes within 20 m until kills have died
+			Func<int, float, bool> shootUntil = (kills, seconds) => RunUntil(() =>
 			{
 				if (NextEnemy() != null && Ahead(NextEnemy()) < 20f)
 					Commands.Tap();
-				return Stat(GameStats.Ints.Kills) == 3;
-			}, 4f));
+				return Stat(GameStats.Ints.Kills) == kills;
+			}, seconds);
+			int coins = Inventory.Currencies.Get(Inventory.CurrencyTypes.Coins);
+			EnemyWithin(20f);
+			Assert.True(shootUntil(3, 4f));
 
 			Assert.Contains("Combo/ComboCounter/ComboText: 3", Commands.Screen());
 			int paid = Stat(GameStats.Ints.CoinsCollected);
 			Assert.True(paid >= 5);
 			Assert.Equal(coins + paid, Inventory.Currencies.Get(Inventory.CurrencyTypes.Coins));
 			Assert.Contains("ComboCoinsText: +" + paid, Commands.Screen());
+
+			// One kit on, a lone kill; the next one, three seconds after it, is no combo and pays nothing
+			Assert.True(shootUntil(5, 10f));
+			Assert.Equal(paid, Stat(GameStats.Ints.CoinsCollected));
 		}
 	}
 
@@ -173,7 +180,14 @@ public class CombatTests
 			Assert.Equal(Weapon.WeaponNames.Pistols, Me.CurrentWeapon);
 			Assert.Contains("Weapon/WeaponName: Pistols", Commands.Screen());
 			Assert.Contains("Weapon/WeaponAmount: " + WeaponStats.GetCurrentAmmo(Weapon.WeaponNames.Pistols), Commands.Screen());
+
+			// With Double Ammo, a default weapon put back keeps the uses it had, not twice them
+			Perks.Set(Perks.Types.DoubleAmmo, true);
+			Me.SetWeapon(Weapon.WeaponNames.Flintlocks);
+			Me.SetWeapon(Weapon.WeaponNames.None);
+			Assert.Contains("Weapon/WeaponAmount: " + WeaponStats.GetCurrentAmmo(Weapon.WeaponNames.Pistols), Commands.Screen());
 		}
+		Perks.Reset();
 	}
 
 	[Fact]
@@ -208,6 +222,7 @@ public class CombatTests
 	[InlineData("Stomper")]
 	[InlineData("Gate")]
 	[InlineData("Ambush")]
+	[InlineData("Patrols")]
 	public void J16_EachOnTrackKindReactsToThePlayer(string kind)
 	{
 		Action<GameObject> fill;
@@ -222,7 +237,21 @@ public class CombatTests
 			// Three in a row, 10 m apart: some are down whenever the player comes
 			case "Stomper": fill = p => { Combat.Stomper(p, 0, 6f); Combat.Stomper(p, 0, 16f); Combat.Stomper(p, 0, 26f); }; break;
 			case "Gate": fill = p => Combat.Gate(p, 0, 25f); break;
-			default: fill = p => { Combat.FallingSign(p, 2f); Combat.Tripwire(p, 6f, Combat.Ambusher(p, 0, 28f)); }; break;
+			case "Ambush": fill = p => { Combat.FallingSign(p, 2f); Combat.Tripwire(p, 6f, Combat.Ambusher(p, 0, 28f)); }; break;
+			// Two woken beside the track: one spits at the end of its path, the other runs its two points round and round
+			default:
+				fill = p =>
+				{
+					OnTrackEnemyCover spitter = Combat.Ambusher(p, 2, 16f);
+					EndOfPath(spitter, "Spit");
+					Combat.Tripwire(p, 4f, spitter);
+					OnTrackEnemyCover looper = Combat.Ambusher(p, 2, 28f);
+					looper.name = "Looper";
+					Build.Child(((Transform)Build.Get(looper, "ChildPath")).gameObject, "Point_1").transform.localPosition = new Vector3(0f, 0f, -5f);
+					EndOfPath(looper, "LoopPath");
+					Combat.Tripwire(p, 6f, looper);
+				};
+				break;
 		}
 		using (Track track = new Track("J16_" + kind, fill))
 		using (GameBoot game = Play(track))
@@ -265,7 +294,7 @@ public class CombatTests
 					Assert.Equal("Trigger", onTrack.GetComponentInChildren<Animator>().CurrentState);
 					Assert.True(RunUntil(() => Me.CurrentHealth == 60, 1f));
 					break;
-				default:
+				case "Ambush":
 					// The sign falls as the player runs under it; the tripwire wakes the enemy beside the track, who runs into the lane
 					OnTrackEnemyCover ambusher = UnityEngine.Object.FindObjectOfType<OnTrackEnemyCover>();
 					Assert.Equal("Idle", Build.Get(ambusher, "State").ToString());
@@ -274,8 +303,24 @@ public class CombatTests
 					Assert.True(RunUntil(() => Build.Get(ambusher, "State").ToString() == "Idle", 3f));
 					Assert.True(Math.Abs(ambusher.transform.position.x) < 0.5f);
 					break;
+				default:
+					OnTrackEnemyCover[] enemies = UnityEngine.Object.FindObjectsOfType<OnTrackEnemyCover>();
+					OnTrackEnemyCover spitter = enemies.First(e => e.name != "Looper"), looper = enemies.First(e => e.name == "Looper");
+					Assert.True(RunUntil(() => Build.Get(spitter, "State").ToString() == "Running", 1f));
+					Assert.True(RunUntil(() => Build.Get(spitter, "State").ToString() == "Idle", 2f));
+					Transform path = (Transform)Build.Get(looper, "ChildPath");
+					Func<int, bool> atPoint = i => (looper.transform.position - path.GetChild(i).position).magnitude < 1f;
+					Assert.True(RunUntil(() => atPoint(1), 3f));
+					Assert.True(RunUntil(() => atPoint(0), 2f));
+					Assert.True(RunUntil(() => atPoint(1), 2f));
+					break;
 			}
 		}
+	}
+
+	static void EndOfPath(OnTrackEnemyCover enemy, string behaviour)
+	{
+		Build.Set(enemy, "EndOfPathBehaviour", Enum.Parse(Build.Get(enemy, "EndOfPathBehaviour").GetType(), behaviour));
 	}
 
 	[Fact]

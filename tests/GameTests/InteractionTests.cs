@@ -47,6 +47,10 @@ public class InteractionTests
 			Assert.True(Until(() => Shows("gesture: SwipeLeft now"), 15f));
 			Assert.Contains("SWIPE THE WAY THE ARROW POINTS!", Commands.Screen());
 			Assert.True(Until(() => Time.timeScale < 0.1f, 0.5f));
+			// The vampire's attack starts half a second before the swipe's time is up, and the swipe still beats it
+			Animator vampire = (Animator)Build.Get(UnityEngine.Object.FindObjectOfType<OnTrackQTE>(), "CharacterAnimator");
+			Assert.NotEqual("QTE_AttackLeft", vampire.CurrentState);
+			Assert.True(Until(() => vampire.CurrentState == "QTE_AttackLeft", 1.2f));
 			Commands.Swipe("left");
 			Assert.True(Until(() => Shows("gesture: SwipeUp now, SwipeRight next"), 3f));
 			Commands.Swipe("up");

@@ -85,6 +85,7 @@ public class OnTrackCover : OnTrackInteract
     {
         base.ResetToStartState();
         EnemiesWokenUp = false;
+        CurrentCoverPosition = null;
 
         SetHighlights(false);
     }

@@ -76,6 +76,7 @@ public class OnTrackEnemyCover : OnTrackEnemy
         } else {
             switch (EndOfPathBehaviour) {
                 case EndOfPathBehaviours.Idle:
+                case EndOfPathBehaviours.Spit:
                     ReachedEndOfPath = true;
                     SetState(States.Idle);
                     CharacterAnimator.SetFloat("RunSpeed", 0);
@@ -92,7 +93,8 @@ public class OnTrackEnemyCover : OnTrackEnemy
                     }
                     break;
                 case EndOfPathBehaviours.LoopPath:
-                    TargetChildIndex = 0;
+                    TargetChildIndex = -1;
+                    TargetNextPoint();
                     break;
                 default:
                     throw new UnityException("Unhandled EndOfPathBehaviour " + EndOfPathBehaviour);

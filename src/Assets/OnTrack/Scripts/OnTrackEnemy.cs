@@ -84,6 +84,7 @@ public class OnTrackEnemy : OnTrack
 	private EnemyHitPFXLocators HitLocatorScript;
 	private float CoverShotFinishTime;
 	private int Health;
+	private int StartShieldHealth;
 	private EnemyConfig Config;
 	
 	protected override ActionArea GetReactToPlayerArea(GameSettings gameSettingsScript)
@@ -173,6 +174,7 @@ public class OnTrackEnemy : OnTrack
 		EulerAngles = MyTrans.eulerAngles;
 
 		Health = GameSettings.Instance.GetEnemyHealth();
+		StartShieldHealth = ShieldHealth;
 
 		if (ShieldHealth != 0)
 		{
@@ -208,6 +210,9 @@ public class OnTrackEnemy : OnTrack
 		
 		SetMeleeCollider(false);
 		ActionAreaReact.Populate(GameSettings.Instance.EnemyRangesReact.GetRange(ReactDistance), ReactAreaWidth, false);
+		Health = GameSettings.Instance.GetEnemyHealth();
+		ShieldHealth = StartShieldHealth;
+		SetState(States.Idle);
 
 		if (ShieldHealth != 0)
 		{
@@ -363,6 +368,10 @@ public class OnTrackEnemy : OnTrack
 	
 	public void SetState(States state)
 	{
+		if (State == States.CoverPreShoot)
+		{
+			CharacterAnimator.speed = 1;
+		}
 		State = state;
 		StateStartTime = Time.fixedTime;
 
@@ -894,7 +903,7 @@ public class OnTrackEnemy : OnTrack
 
 	private void StartShooting()
 	{
-		CoverShotsInARowLeft = UnityEngine.Random.Range(1, GameSettings.Instance.CoverEnemyMaxShotsInARow);
+		CoverShotsInARowLeft = UnityEngine.Random.Range(1, GameSettings.Instance.CoverEnemyMaxShotsInARow + 1);
 		SetState(States.CoverShooting);
 	}
 

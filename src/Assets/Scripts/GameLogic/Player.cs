@@ -865,7 +865,7 @@ public class Player : MonoBehaviour
 																	   : WeaponStats.GetCurrentDurability(CurrentWeapon);
 			}
 			// Boost bullets
-			if (Perks.Get(Perks.Types.DoubleAmmo)) {
+			if (Perks.Get(Perks.Types.DoubleAmmo) && !weaponAmountRestored) {
 				WeaponTotalUse = WeaponAttacksLeft = WeaponTotalUse * 2;
 			}
 
@@ -1013,7 +1013,7 @@ public class Player : MonoBehaviour
 		}
 		if (HorizontalState == HorizontalStates.ChangingLaneLeft)
 		{
-			weapon.Attack (WeaponMelee.AttackTypes.Left, EnemyBeingHit.ShieldHealth == 0);
+			weapon.Attack (WeaponMelee.AttackTypes.Left, EnemyBeingHit != null && EnemyBeingHit.ShieldHealth == 0);
 			HandleHittingEnemy (OnTrackEnemy.States.HitLeft);
 			if (ActionState == ActionStates.MeleeLeftStart)
 			{
@@ -1022,7 +1022,7 @@ public class Player : MonoBehaviour
 		}
 		if (HorizontalState == HorizontalStates.ChangingLaneRight)
 		{
-			weapon.Attack (WeaponMelee.AttackTypes.Right, EnemyBeingHit.ShieldHealth == 0);
+			weapon.Attack (WeaponMelee.AttackTypes.Right, EnemyBeingHit != null && EnemyBeingHit.ShieldHealth == 0);
 			HandleHittingEnemy (OnTrackEnemy.States.HitRight);
 			if (ActionState == ActionStates.MeleeRightStart)
 			{

@@ -447,6 +447,7 @@ public class OnTrackQTE : OnTrackInteract
             }
             else
             {
+                StartAttackAnimIfNecessary();
                 TouchGestures.GestureTypes gesture = PlayerScript.TouchGestureScript.UpdateGestures();
 
                 if (((int)gesture) == ((int)CurrentGesture))
@@ -674,7 +675,7 @@ public class OnTrackQTE : OnTrackInteract
         }
 
         // check if move combo
-        isMoveCombo = CurrentMove.Gestures.Count > 1;
+        isMoveCombo = CurrentMove != null && CurrentMove.Gestures.Count > 1;
     }
 
     public void StartGesture()
@@ -717,7 +718,6 @@ public class OnTrackQTE : OnTrackInteract
             {
                 PlayerScript.ShowSwipeGestureQTE(CurrentGesture.ToString());
             }
-            StartAttackAnimTime = GestureEndTime - AttackTimeBeforeEndOfGesture;
         }
 
         if (CurrentMoveIndex == 0 && RegularMoveGestureIndex == 0 && !string.IsNullOrEmpty(TutorialText))
@@ -730,6 +730,7 @@ public class OnTrackQTE : OnTrackInteract
     public void StartGestureTimer()
     {
         GestureEndTime = Time.unscaledTime + Tuning.SwipeDuration;
+        StartAttackAnimTime = GestureEndTime - AttackTimeBeforeEndOfGesture;
     }
 
     void StartSpecialMove()
@@ -829,6 +830,7 @@ public class OnTrackQTE : OnTrackInteract
 
     public void QTESequenceComplete()
     {
+        bool killed = !Failed();
         SequenceState = SequenceStates.Finished;
 
         PlayerScript.EndQTE(PlayerSnapToLocatorEnd.position);
@@ -852,7 +854,7 @@ public class OnTrackQTE : OnTrackInteract
         AudioController.SetCategoryVolume("Footstep", 1);
         AudioController.SetCategoryVolume("MUSIC", 1f);
 
-        if (!Failed())
+        if (killed)
         { //killed
             GameStats.Add(GameStats.Ints.Kills, 1);
             GameStats.Add(GameStats.Ints.KillsHeavy, 1);
@@ -875,6 +877,10 @@ public class OnTrackQTE : OnTrackInteract
         {
             CharacterAnimator.SetTrigger(GetNextAttackAnimTriggerName());
             PlayerCamera.Instance.SetSnapTargetTransform(RegularMovesCameraTarget, true);
+        }
+        else if (startAttackAnim && StartAttackAnimTime != 0) //the attack before the end of the gesture hasn't started yet
+        {
+            CharacterAnimator.SetTrigger(GetNextAttackAnimTriggerName());
         }
         SequenceState = SequenceStates.Fail;
         FinishGesture(false);

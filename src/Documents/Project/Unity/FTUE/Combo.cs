@@ -35,6 +35,9 @@ public class Combo : MonoBehaviour {
 
     public void RegisterHit(HitTypes hitType) {
         m_hits++;
+        if (m_hits == 1 && gameObject.activeSelf) {
+            StartCoroutine(CheckExpiration());
+        }
         
         if (m_hits > 1) {
 
