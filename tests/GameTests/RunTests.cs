@@ -79,6 +79,11 @@ public class RunTests
 			Assert.False(startKit.gameObject.activeSelf);
 			Assert.DoesNotContain(startKit, LevelContainer.Instance.EnabledKits);
 			Assert.Contains(LevelContainer.Instance.EnabledKits, k => k.gameObject.activeSelf && k.transform.position.z > z + 60f);
+
+			// Two metres back along the spline lies behind the player
+			Vector3 behind, direction;
+			Assert.True(Player.Instance.FollowSplineScript.GetRelativePosition(-2f, out behind, out direction));
+			Assert.Equal(z - 2f, behind.z, 1);
 		}
 	}
 
@@ -118,34 +123,60 @@ public class RunTests
 	[Fact]
 	public void J34_EndlessModeSpawnsKitsAheadRemovesThemBehindAndRaisesTheDifficulty()
 	{
-		using (GameBoot game = Play())
+		// Two intro kits, as a level may ask: the second is the intro kit's other instance, not the first again
+		EndlessMode level = Levels.Provide("Level_Wilderness").GetComponent<EndlessMode>();
+		level.introPatternsToSpawn = 2;
+		try
 		{
-			// A shorter tuning than the level's, so that Hard comes within the test's run
-			EndlessMode endless = LevelContainer.Instance.GetComponent<EndlessMode>();
-			endless.easyPatternsToSpawn = 6;
-			endless.mediumPatternsToSpawn = 1;
-			Kit firstEndlessKit = LevelContainer.Instance.kits.startKit.childConnections[0].connectedTo.parent;
-			Assert.Equal(Kit.Difficulties.Intro, LevelManager.Instance.CurrentKitDifficulty);
-
-			Kit.Difficulties last = Kit.Difficulties.Intro;
-			Assert.True(RunUntil(() =>
+			using (GameBoot game = Play())
 			{
-				Kit.Difficulties now = LevelManager.Instance.CurrentKitDifficulty;
-				Assert.True(now >= last);
-				last = now;
-				return now == Kit.Difficulties.Hard;
-			}, 40f));
-			Assert.False(Player.Instance.IsDead());
+				// A shorter tuning than the level's, so that Hard comes within the test's run
+				EndlessMode endless = LevelContainer.Instance.GetComponent<EndlessMode>();
+				endless.easyPatternsToSpawn = 6;
+				endless.mediumPatternsToSpawn = 1;
+				Kit firstEndlessKit = LevelContainer.Instance.kits.startKit.childConnections[0].connectedTo.parent;
+				Assert.NotEqual(firstEndlessKit, firstEndlessKit.childConnections[0].connectedTo.parent);
+				Assert.Equal(Kit.Difficulties.Intro, LevelManager.Instance.CurrentKitDifficulty);
 
-			// The kit the run entered first has been removed; the track goes on ahead through connected kits
-			Assert.False(firstEndlessKit.gameObject.activeSelf);
-			Assert.True(firstEndlessKit.childConnections.Concat(firstEndlessKit.parentConnections).All(c => c.connectedTo == null));
-			SplineNetworkNode node = Player.Instance.FollowSplineScript.CurrentNode;
-			float z = node.transform.position.z;
-			while (node.next != null && node.transform.position.z < z + 120f)
-				node = node.next;
-			Assert.True(node.transform.position.z >= z + 120f);
-			Assert.True(node.kit != Player.Instance.FollowSplineScript.CurrentNode.kit);
+				Kit.Difficulties last = Kit.Difficulties.Intro;
+				Assert.True(RunUntil(() =>
+				{
+					Kit.Difficulties now = LevelManager.Instance.CurrentKitDifficulty;
+					Assert.True(now >= last);
+					last = now;
+					return now == Kit.Difficulties.Hard;
+				}, 40f));
+				Assert.False(Player.Instance.IsDead());
+
+				// The kit the run entered first has been removed; the track goes on ahead through connected kits
+				Assert.False(firstEndlessKit.gameObject.activeSelf);
+				Assert.True(firstEndlessKit.childConnections.Concat(firstEndlessKit.parentConnections).All(c => c.connectedTo == null));
+				SplineNetworkNode node = Player.Instance.FollowSplineScript.CurrentNode;
+				float z = node.transform.position.z;
+				while (node.next != null && node.transform.position.z < z + 120f)
+					node = node.next;
+				Assert.True(node.transform.position.z >= z + 120f);
+				Assert.True(node.kit != Player.Instance.FollowSplineScript.CurrentNode.kit);
+
+				// Listing a kit's on-tracks again keeps them
+				Kit kit = LevelContainer.Instance.EnabledKits.First(k => k.onTrackVisibilities.Count > 0);
+				int count = kit.onTrackVisibilities.Count;
+				kit.CreateOnTrackList();
+				Engine.Frame();
+				Assert.Equal(count, kit.onTrackVisibilities.Count);
+				Assert.All(kit.onTrackVisibilities, v => Assert.True(v.onTrack != null));
+
+				// A kit whose start locator is off its origin still starts where the kit before it ends
+				Kit parent = Player.Instance.FollowSplineScript.CurrentNode.kit, child = parent.childConnections[0].connectedTo.parent;
+				Transform start = child.parentConnections[child.startLocatorUsed].locator;
+				start.localPosition = new Vector3(0f, 0f, -2f);
+				parent.RefreshTransforms();
+				Assert.True((start.position - parent.childConnections[0].locator.position).magnitude < 0.01f);
+			}
+		}
+		finally
+		{
+			level.introPatternsToSpawn = 1;
 		}
 	}
 

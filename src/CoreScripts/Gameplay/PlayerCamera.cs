@@ -559,7 +559,7 @@ public class PlayerCamera : MonoBehaviour
 		{
 			MyTrans.position = FollowTarget.position * paramB + SnapTarget.position * curveParam;
 			MyTrans.eulerAngles = Utils.WrapAnglesTowards( EulerAnglesBase, SnapTarget.eulerAngles ) * paramB + SnapTarget.eulerAngles * curveParam;
-			CameraTransform.localPosition = CurrentTuning.OffsetFromTarget * paramB + Vector3.zero * curveParam;
+			CameraTransform.localPosition = (CurrentTuning.OffsetFromTarget + PositionOffset + PlayerMoveOffset) * paramB + Vector3.zero * curveParam;
 			CameraTransform.localEulerAngles = EulerAnglesCameraTrans * paramB + Vector3.zero * curveParam;
 		}
 		float newFOV = PrevSnapFOV * paramB + TargetSnapFOV * curveParam;

@@ -231,9 +231,8 @@ public class FollowSpline : MonoBehaviour {
 					CurrentNode = CurrentNode.side[side];
 					this.Progress = Vector3.Magnitude(ia - sideToNode) /
 						Vector3.Magnitude(sideToNodeNext - sideToNode);
+					return true;
 				}
-
-				return true;
 			}
 		}
 		return false;
@@ -326,7 +325,7 @@ public class FollowSpline : MonoBehaviour {
 				if (distanceToTravelOnCurrentSpline + distance <= SplineDistance) {
 					// we have enough progress to find the point and exit
 					progress = (distanceToTravelOnCurrentSpline + distance ) / SplineDistance;
-					result = Vector3.Lerp(currentPosition, nextPosition, progress);
+					result = Vector3.Lerp(nextPosition, currentPosition, progress);
 					direction = Vector3.Normalize(nextPosition - currentPosition);
 					return true;
 					

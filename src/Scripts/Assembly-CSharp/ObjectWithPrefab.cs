@@ -8,6 +8,9 @@ public class ObjectWithPrefab : MonoBehaviour {
     public GameObject[] OnTrackRandomPrefabs;
     protected GameObject ChildPrefab;
     private void Awake() {
+        if (!Application.isPlaying) {
+            return;
+        }
         CreateChildPrefab(transform);
         PostAwake();
     }

@@ -184,7 +184,9 @@ public class OnTrack : ObjectWithPrefab {
 
 	protected void TurnOffPermanently() {
 		this.SetCollidable(false);
-		this.ChildPrefab.SetActive(false);
+		if (this.ChildPrefab != null) {
+			this.ChildPrefab.SetActive(false);
+		}
 		this.gameObject.SetActive(false);
 
 		SetOnTrackStatus(OnTrackStatuses.PlayerPassed);

@@ -6,6 +6,9 @@ namespace UnityEngine
 	{
 		public static int targetFrameRate { get; set; } = -1;
 
+		// The player is always playing; there is no editor
+		public static bool isPlaying { get { return true; } }
+
 		public static void OpenURL(string url)
 		{
 			Debug.Log("Application.OpenURL: " + url);

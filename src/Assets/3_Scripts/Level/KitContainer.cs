@@ -45,8 +45,10 @@ public class KitContainer : MonoBehaviour{
 
             foreach (Kit.GeometryInstance geometry in kit.geometryInstances) {
                 geometry.mesh.SetActive(false);
+                geometry.isCulled = true;
             }
             kit.isKitCulled = true;
+            LevelContainer.Instance.EnabledKits.Remove(kit);
 
             kit.gameObject.SetActive(false);
         }

@@ -80,7 +80,10 @@ public class Kit : MonoBehaviour
         {
             splineNodeContainer.SetActive(false);
         }
-        PerformSplineSubdivision();
+        if (Application.isPlaying)
+        {
+            PerformSplineSubdivision();
+        }
     }
 
     public void Start()
@@ -261,7 +264,7 @@ public class Kit : MonoBehaviour
             }
             DestroyImmediate(GetOrCreateContainer(ON_TRACK_CONTAINER_NAME), true);
 
-            onTrackVisibilities = null;
+            onTrackVisibilities.Clear();
         }
 
         Orphan();
@@ -689,7 +692,7 @@ public class Kit : MonoBehaviour
             float yAngle = MathUtil.GetAngleInDegreesToPositionXZ(Vector3.zero, endLocator.forward);
             Matrix4x4 endMatrix = Matrix4x4.TRS(endLocator.position, Quaternion.AngleAxis(yAngle, Vector3.up), Vector3.one);
 
-            Matrix4x4 combined = endMatrix * startMatrix;
+            Matrix4x4 combined = endMatrix * startMatrix.inverse;
             child.transform.position = MathUtil.ExtractTranslation(ref combined);
             child.transform.rotation = MathUtil.ExtractRotation(ref combined);
 
@@ -744,7 +747,7 @@ public class Kit : MonoBehaviour
     public void CreateOnTrackList()
     {
         CacheGeometryInstanceBounds();
-        ClearOnTrackList();
+        onTrackVisibilities.Clear();
         Transform container = transform.FindChild(ON_TRACK_CONTAINER_NAME);
         if (container != null)
         {

@@ -586,6 +586,10 @@ public class EndlessMode : MonoBehaviour
             {
                 if (freeChoice.data == endlessKitData[introKitsElementNo])
                 {
+                    if (IsActiveInHierarchy(freeChoice) || freeChoice == willAttachTo)
+                    {
+                        continue;
+                    }
                     validInstances.Add(freeChoice);
                     chanceTotal = freeChoice.data.chanceToSpawn;
                     break;
