@@ -1,4 +1,6 @@
 // J1-J3, J31, J32: the start through the OTA download to the main menu, and the version gate and no-connection paths.
+using System.Collections;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -40,7 +42,7 @@ public class BootTests
 			Assert.Equal("OTA", SceneManager.GetActiveScene().name);
 			Assert.Contains("UPDATE REQUIRED", Commands.Screen());
 			Assert.True(Commands.Click("Button_OK"));
-			Assert.True(game.Logged("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.game"));
+			Assert.True(game.Logged("Application.OpenURL: http://itunes.apple.com/app/example-game/id0000000000"));
 			Assert.True(Engine.QuitRequested);
 		}
 		using (GameBoot game = new GameBoot(false).Boot())
@@ -50,6 +52,22 @@ public class BootTests
 			Assert.True(Commands.Click("Button_OK"));
 			Engine.Run(3f);
 			Assert.Contains("INTERNET CONNECTION REQUIRED", Commands.Screen());
+		}
+
+		// The server has lost a bundle: its size is unknown, its download fails, and the popup's OK tries again
+		using (GameBoot game = new GameBoot())
+		{
+			IDictionary bundles = (IDictionary)typeof(OtaServer).GetField("bundles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Server);
+			object weapons = bundles["weapons"];
+			bundles.Remove("weapons");
+			game.Boot();
+			Assert.Equal("OTA", SceneManager.GetActiveScene().name);
+			Assert.True(game.Logged("/iOS/design downloaded"));
+			Assert.Contains("Network Error: 404", Commands.Screen());
+			bundles["weapons"] = weapons;
+			Assert.True(Commands.Click("Button_OK"));
+			game.WaitForGameScene();
+			Assert.Equal("Game", SceneManager.GetActiveScene().name);
 		}
 	}
 

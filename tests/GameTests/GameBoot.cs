@@ -33,6 +33,11 @@ public sealed class GameBoot : IDisposable
 	public GameBoot Boot()
 	{
 		SceneManager.LoadScene("OTA");
+		return WaitForGameScene();
+	}
+
+	public GameBoot WaitForGameScene()
+	{
 		for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Game"; i++)
 		{
 			Engine.Frame();

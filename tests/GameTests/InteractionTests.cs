@@ -67,6 +67,7 @@ public class InteractionTests
 			Assert.True(Until(() => Shows("gesture: SwipeDown now"), 5f));
 			Commands.Swipe("down");
 			Assert.True(Until(() => MainState() == "Running", 3f));
+			Assert.Equal("Idle", ((HUDGesturePopup)Build.Get(HUD.Instance, "GestureIndicatorSwipeQTE")).Anim.CurrentState);
 
 			Assert.True(run.Game.Logged("Audio: QTE_Pass"));
 			Assert.Equal(1, Ints(GameStats.Ints.Kills));

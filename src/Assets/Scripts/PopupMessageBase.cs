@@ -44,9 +44,9 @@ public class PopupMessageBase : MonoBehaviour
 	private Text ButtonText;
 
 	private Queue<PopupInfo> QueuedPopups = new Queue<PopupInfo>();
-	private bool IsShowing;
+	protected bool IsShowing;
 
-	public void PopupOrQueue(PopupInfo info)
+	public virtual void PopupOrQueue(PopupInfo info)
 	{
 		if (IsShowing && gameObject.activeSelf)
 		{

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 // The front end's popup window, with the unlock messages
 public class PopupWindowUI : PopupMessageBase
 {
 	private Action DismissCallback;
+	private Action NextDismissCallback;
+	private Queue<Action> QueuedDismissCallbacks = new Queue<Action>();
 
 	public void PopupOrQueueCharacterUnlock(Player.Characters character)
 	{
@@ -26,16 +29,30 @@ public class PopupWindowUI : PopupMessageBase
 		PopupOrQueue(new PopupInfo(title, null, "YOU HAVE UNLOCKED " + name + "!", "OK", Containers.Default));
 	}
 
-	// The callback runs once, when the popup is next closed
+	// The callback runs once, when the next popup shown or queued is closed
 	public void SetDismissCallback(Action callback)
 	{
-		DismissCallback = callback;
+		NextDismissCallback = callback;
+	}
+
+	public override void PopupOrQueue(PopupInfo info)
+	{
+		if (IsShowing && gameObject.activeSelf)
+		{
+			QueuedDismissCallbacks.Enqueue(NextDismissCallback);
+		}
+		else
+		{
+			DismissCallback = NextDismissCallback;
+		}
+		NextDismissCallback = null;
+		base.PopupOrQueue(info);
 	}
 
 	public override void Dismiss()
 	{
 		Action callback = DismissCallback;
-		DismissCallback = null;
+		DismissCallback = QueuedDismissCallbacks.Count > 0 ? QueuedDismissCallbacks.Dequeue() : null;
 		base.Dismiss();
 		if (callback != null)
 		{

@@ -86,7 +86,7 @@ public class UIObjectivesList : MonoBehaviour
         {
             if (AnimatingGoalIdx < Goals.TotalActiveGoals)
             {
-                if (AnimatingGoalIdx < 0 || GoalHierarchies[AnimatingGoalIdx].IsAnimating())
+                if (AnimatingGoalIdx < 0 || !GoalHierarchies[AnimatingGoalIdx].IsAnimating())
                 {
                     AnimatingGoalIdx++;
                     if (AnimatingGoalIdx < Goals.TotalActiveGoals)

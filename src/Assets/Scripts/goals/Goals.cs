@@ -196,6 +196,8 @@ public class Goals
 
 	public static int GetObjectivesUntilAvailable(Weapon.WeaponNames character)
 	{
+		bool wrapped = false;
+
 		// Add all remaining objectives from this group
 		int target = GoalGroupListIdx;
 		int sum = AllGoals[target].GetIncompleteGoals();
@@ -207,13 +209,21 @@ public class Goals
 			if (target == AllGoals.Count)
 			{
 				target = 0;
+				wrapped = true;
 			}
 			if (target == GoalGroupListIdx)
 			{
 				Debug.LogWarning("Could not find goal group that unlocks " + character);
 				return 9999;
 			}
-			sum += AllGoals[target].GetIncompleteGoals();
+			if (!wrapped)
+			{
+				sum += AllGoals[target].GetIncompleteGoals();
+			}
+			else
+			{
+				sum += AllGoals[target].MyGoals.Length;
+			}
 		}
 
 		return sum;

@@ -27,6 +27,7 @@ public class LevelManager : MonoBehaviour
     [SerializeField] private Sprite SpriteTemple = null;
     [SerializeField] private Sprite SpriteDesert = null;
     [SerializeField] private Sprite SpriteWarehouse = null;
+    [SerializeField] private Sprite SpriteWilderness = null;
 
     [Header("Testing")]
     [Header("Environments")]
@@ -307,6 +308,7 @@ public class LevelManager : MonoBehaviour
             case Environments.Temple:     return SpriteTemple;
             case Environments.Desert:     return SpriteDesert;
             case Environments.Warehouse:  return SpriteWarehouse;
+            case Environments.Wilderness: return SpriteWilderness;
             default: throw new UnityException("Unhandled environment '" + environment + "' for getting popup image");
         }
     }

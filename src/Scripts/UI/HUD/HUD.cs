@@ -303,7 +303,7 @@ public class HUD : MonoBehaviour
         {
             GestureIndicatorSwipeMultiDir.Anim.Play("Idle", 0, 0);
         }
-        else if (GestureIndicatorSwipeQTE != null)
+        if (GestureIndicatorSwipeQTE != null)
         {
             GestureIndicatorSwipeQTE.Anim.Play("Idle", 0, 0);
         }

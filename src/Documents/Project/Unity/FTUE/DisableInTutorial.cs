@@ -16,7 +16,7 @@ public class DisableInTutorial : MonoBehaviour {
 	// Used to reset and turn on or off this gameobject
 	public void Refresh() {
 		if (ShouldBeDisabled()) {
-			OriginalActiveState = gameObject.activeSelf;
+			OriginalActiveState = OriginalActiveState ?? gameObject.activeSelf;
 			gameObject.SetActive(false);
 		} else if (OriginalActiveState != null) {
 			gameObject.SetActive(OriginalActiveState == true ? true : false);

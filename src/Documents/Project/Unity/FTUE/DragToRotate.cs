@@ -14,7 +14,7 @@ public class DragToRotate : MonoBehaviour
 	private bool isDragging;
 
 	void Awake() {
-		localEulerAngles = transform.localEulerAngles;
+		localEulerAngles = TransformToRotate.localEulerAngles;
 		isDragging = false;
 	}
 
@@ -24,7 +24,7 @@ public class DragToRotate : MonoBehaviour
 
 	void OnDisable() {
 		isDragging = false;
-		transform.localEulerAngles = localEulerAngles = Vector3.zero;
+		TransformToRotate.localEulerAngles = localEulerAngles = Vector3.zero;
 	}
 
 	void Update() {
@@ -35,7 +35,7 @@ public class DragToRotate : MonoBehaviour
 				isDragging = false;
 			} else {
 				Vector3 currentTouch = Input.mousePosition;
-				localEulerAngles.y -= (currentTouch.x - lastTouchPosition.x) * SpeedMult;
+				localEulerAngles.y -= Mathf.Clamp((currentTouch.x - lastTouchPosition.x) * SpeedMult, -MaxSpeed, MaxSpeed);
 				lastTouchPosition = currentTouch;
 			}
 		} else if (Input.GetMouseButtonDown(0)) {

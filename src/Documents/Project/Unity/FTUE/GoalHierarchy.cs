@@ -41,7 +41,7 @@ public class GoalHierarchy : MonoBehaviour {
 
 	// Returns true of the toggle is animating and the game cannot continue
 	public bool IsAnimating() {
-		return enabled == false; // We toggle this to false when waiting for animations
+		return enabled; // We toggle this to true while the bar animates
 	}
 
 	public void SetParentObjectiveList(UIObjectivesList parentList) {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Text;
 
 //Pick coin animation
-public class HUDCollectedCoinsCountUpÍ : UILabelBase
+public class HUDCollectedCoinsCountUp : UILabelBase
 {
     [SerializeField]
     protected string LabelFormat = "000";
@@ -17,6 +17,6 @@ public class HUDCollectedCoinsCountUpÍ : UILabelBase
         builder.Append("}");
         StrFormat = builder.ToString();
 
-        LabelText.text = string.Format(StrFormat, GameStats.Get(GameStats.Ints.CoinsCollected).ToString());
+        LabelText.text = string.Format(StrFormat, GameStats.Get(GameStats.Ints.CoinsCollected));
     }
 }

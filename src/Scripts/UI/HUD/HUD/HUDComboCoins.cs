@@ -18,7 +18,7 @@ public class HUDComboCoins : MonoBehaviour {
         }
         
         m_coins = -1;
-        m_coinsBuildupAmount = -1;
+        m_coinsBuildupAmount = 0;
 
         Inventory.Currencies.AmountChangedEvent -= InventoryChangeCallback;
         Inventory.Currencies.AmountChangedEvent += InventoryChangeCallback;
