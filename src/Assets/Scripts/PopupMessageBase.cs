@@ -44,11 +44,17 @@ public class PopupMessageBase : MonoBehaviour
 	private Text ButtonText;
 
 	private Queue<PopupInfo> QueuedPopups = new Queue<PopupInfo>();
-	protected bool IsShowing;
+	private bool IsShowing;
+
+	// A popup asked for now waits in the queue
+	protected bool WillQueue
+	{
+		get { return IsShowing && gameObject.activeSelf; }
+	}
 
 	public virtual void PopupOrQueue(PopupInfo info)
 	{
-		if (IsShowing && gameObject.activeSelf)
+		if (WillQueue)
 		{
 			QueuedPopups.Enqueue(info);
 		}

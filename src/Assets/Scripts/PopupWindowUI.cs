@@ -37,7 +37,7 @@ public class PopupWindowUI : PopupMessageBase
 
 	public override void PopupOrQueue(PopupInfo info)
 	{
-		if (IsShowing && gameObject.activeSelf)
+		if (WillQueue)
 		{
 			QueuedDismissCallbacks.Enqueue(NextDismissCallback);
 		}

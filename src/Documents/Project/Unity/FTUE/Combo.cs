@@ -35,9 +35,6 @@ public class Combo : MonoBehaviour {
 
     public void RegisterHit(HitTypes hitType) {
         m_hits++;
-        if (m_hits == 1 && gameObject.activeSelf) {
-            StartCoroutine(CheckExpiration());
-        }
         
         if (m_hits > 1) {
 
@@ -61,13 +58,13 @@ public class Combo : MonoBehaviour {
             } else {
                 m_animator.SetTrigger("Add");
             }
+        }
 
-            StopAllCoroutines();
-            if (gameObject.activeSelf) {
-                // Only do this part if we're currently enabled, otherwise, we can't
-                // start the coroutine
-                StartCoroutine(CheckExpiration());
-            }
+        StopAllCoroutines();
+        if (gameObject.activeSelf) {
+            // Only do this part if we're currently enabled, otherwise, we can't
+            // start the coroutine
+            StartCoroutine(CheckExpiration());
         }
     }
 
