@@ -68,6 +68,18 @@ public class BootTests
 			Assert.True(Commands.Click("Button_OK"));
 			game.WaitForGameScene();
 			Assert.Equal("Game", SceneManager.GetActiveScene().name);
+
+			// A bundle already had but gone from the cache and the server: its error holds the start until OK tries again
+			Engine.Reset();
+			Caching.CleanCache();
+			bundles.Remove("weapons");
+			game.Boot();
+			Assert.Equal("OTA", SceneManager.GetActiveScene().name);
+			Assert.Contains("ERROR OPENING INTERNAL CONTENT: 404", Commands.Screen());
+			bundles["weapons"] = weapons;
+			Assert.True(Commands.Click("Button_OK"));
+			game.WaitForGameScene();
+			Assert.Equal("Game", SceneManager.GetActiveScene().name);
 		}
 	}
 
