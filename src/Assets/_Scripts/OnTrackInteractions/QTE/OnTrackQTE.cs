@@ -267,7 +267,7 @@ public class OnTrackQTE : OnTrackInteract
             StartCoroutine(BlendFogTo(GameSettings.Instance.QTEFogDensityOverride));
         }
 
-        ScreenCover.Instances[3].
+        ScreenCover.Instances[(int)PlayerCamera.CoverTypes.Vignette].
             FadeOut(GameSettings.Instance.QTEVignetteFadeTime, GameSettings.Instance.QTEVignetteColor);
 
 		PrepareHealthBar();
@@ -840,7 +840,7 @@ public class OnTrackQTE : OnTrackInteract
             StartCoroutine(BlendFogTo(OriginalFog));
         }
 
-        ScreenCover.Instances[3].
+        ScreenCover.Instances[(int)PlayerCamera.CoverTypes.Vignette].
             FadeOff(GameSettings.Instance.QTEVignetteFadeTime, GameSettings.Instance.QTEVignetteColor);
 
         SetExitCamera();
