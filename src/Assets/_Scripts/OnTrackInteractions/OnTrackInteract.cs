@@ -78,10 +78,10 @@ public abstract class OnTrackInteract : OnTrack
     {
         base.PostAwake();
         this.PlayerScript = Player.Instance;
-        LocatorSnapStart componentInChildren = base.GetComponentInChildren<LocatorSnapStart>(true);
-        if (componentInChildren != null)
+        LocatorSnapStart snapStartLocator = base.GetComponentInChildren<LocatorSnapStart>(true);
+        if (snapStartLocator != null)
         {
-            this.PlayerSnapToLocatorStart = componentInChildren.transform;
+            this.PlayerSnapToLocatorStart = snapStartLocator.transform;
         }
         else if (this.UsesLocatorSnapStart())
         {
@@ -94,10 +94,10 @@ public abstract class OnTrackInteract : OnTrack
                 "'"
             }));
         }
-        LocatorSnapEnd componentInChildren2 = base.GetComponentInChildren<LocatorSnapEnd>(true);
-        if (componentInChildren2 != null)
+        LocatorSnapEnd snapEndLocator = base.GetComponentInChildren<LocatorSnapEnd>(true);
+        if (snapEndLocator != null)
         {
-            this.PlayerSnapToLocatorEnd = componentInChildren2.transform;
+            this.PlayerSnapToLocatorEnd = snapEndLocator.transform;
         }
         else if (this.UsesLocatorSnapEnd())
         {
