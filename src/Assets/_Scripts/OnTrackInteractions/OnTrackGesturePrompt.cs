@@ -161,36 +161,36 @@ public class OnTrackGesturePrompt : OnTrackInteract
     {
         if (this.GestureState == OnTrackGesturePrompt.GestureStates.Appearing)
         {
-            float num;
+            float duration;
             switch (this.Difficulty)
             {
                 case OnTrackGesturePrompt.Difficulties.Easy:
-                    num = GameSettings.Instance.GesPrDuration.Easy;
+                    duration = GameSettings.Instance.GesPrDuration.Easy;
                     break;
 
                 case OnTrackGesturePrompt.Difficulties.Medium:
-                    num = GameSettings.Instance.GesPrDuration.Medium;
+                    duration = GameSettings.Instance.GesPrDuration.Medium;
                     break;
 
                 case OnTrackGesturePrompt.Difficulties.Hard:
-                    num = GameSettings.Instance.GesPrDuration.Hard;
+                    duration = GameSettings.Instance.GesPrDuration.Hard;
                     break;
 
                 default:
                     throw new UnityException("Unhandled difficulty " + this.Difficulty);
             }
-            this.GestureEndTime = Time.unscaledTime + num;
-            HUD.Instance.MatchQTESwipeGestureSpeedToDuration(num);
+            this.GestureEndTime = Time.unscaledTime + duration;
+            HUD.Instance.MatchQTESwipeGestureSpeedToDuration(duration);
             this.GestureState = OnTrackGesturePrompt.GestureStates.WaitingForInput;
         }
     }
 
     private void UpdateSwiping()
     {
-        TouchGestures.GestureTypes gestureTypes = this.PlayerScript.TouchGestureScript.UpdateGestures();
-        if (gestureTypes != TouchGestures.GestureTypes.None || (this.GestureEndTime != 0f && Time.unscaledTime > this.GestureEndTime))
+        TouchGestures.GestureTypes gesture = this.PlayerScript.TouchGestureScript.UpdateGestures();
+        if (gesture != TouchGestures.GestureTypes.None || (this.GestureEndTime != 0f && Time.unscaledTime > this.GestureEndTime))
         {
-            if (gestureTypes == this.GestureType)
+            if (gesture == this.GestureType)
             {
                 this.PlaySucessAudio();
                 this.GestureState = OnTrackGesturePrompt.GestureStates.Succeeded;
