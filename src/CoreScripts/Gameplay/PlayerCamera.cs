@@ -172,9 +172,8 @@ public class PlayerCamera : MonoBehaviour
 
 	public void SnapToFollowingFOV()
 	{
-		Camera camera = ChildCamera;
 		TargetSnapFOV = PrevSnapFOV = FollowingFOV;
-		SkyboxCamera.fieldOfView = camera.fieldOfView = FollowingFOV;
+		SkyboxCamera.fieldOfView = ChildCamera.fieldOfView = FollowingFOV;
 	}
 
 	public void SnapToTargetFOV()
@@ -488,9 +487,8 @@ public class PlayerCamera : MonoBehaviour
 			{
 				float newFOV = paramB * BlendPrevFOV + curveParam * CurrentTuning.FOVOverride;
 
-				Camera camera = ChildCamera;
 				SkyboxCamera.fieldOfView = newFOV;
-				camera.fieldOfView = newFOV;
+				ChildCamera.fieldOfView = newFOV;
 			}
 			CameraTransform.localPosition = paramB * BlendPrevOffsetFromTarget + curveParam * posTo;
 
@@ -563,9 +561,8 @@ public class PlayerCamera : MonoBehaviour
 			CameraTransform.localEulerAngles = EulerAnglesCameraTrans * paramB + Vector3.zero * curveParam;
 		}
 		float newFOV = PrevSnapFOV * paramB + TargetSnapFOV * curveParam;
-		Camera camera = ChildCamera;
 		SkyboxCamera.fieldOfView = newFOV;
-		camera.fieldOfView = newFOV;
+		ChildCamera.fieldOfView = newFOV;
 	}
 
 	public void StartCameraShake( ShakeInfo cameraShake )
