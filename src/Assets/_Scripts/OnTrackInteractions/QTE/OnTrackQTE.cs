@@ -313,9 +313,8 @@ public class OnTrackQTE : OnTrackInteract
 
         //positioning fun
         Transform characterCustomAnimTrans = CharacterAnimator.transform;
-        Vector3 zero = Vector3.zero;
-        CharacterAnimator.transform.localEulerAngles = zero;
-		characterCustomAnimTrans.localPosition = zero;
+        CharacterAnimator.transform.localEulerAngles = Vector3.zero;
+		characterCustomAnimTrans.localPosition = Vector3.zero;
 
         PlayerScript.SnapToPosition(PlayerSnapToLocatorStart);
         PlayerScript.SetSpeedBehaviour(Player.Speeds.Idle, Player.SpeedChangeTypes.SnapCurrent);
@@ -356,9 +355,8 @@ public class OnTrackQTE : OnTrackInteract
     void UpdateRunning()
     {
         float run = (PlayerSnapToLocatorStart.position - PlayerScript.MyTrans.position).magnitude;
-        float distToStartRunning = PlayerDistanceToStartRunning;
 
-        run = run / distToStartRunning;
+        run = run / PlayerDistanceToStartRunning;
 
         if (run > 1)
         {
