@@ -67,7 +67,7 @@ public class OnTrackCutscenes : OnTrack
         }
 
         if (HideHUD) {
-            PanelManager.Instance.panels[0].DisablePanel();
+            PanelManager.Instance.panels[(int)PanelID.HUD].DisablePanel();
         }
         
         return Player.CollideReactions.None;
