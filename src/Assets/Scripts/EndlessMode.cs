@@ -221,7 +221,7 @@ public class EndlessMode : MonoBehaviour
 
     void GeneratePatterns(EndlessKitInstance result, List<GameObject> introPatterns, List<GameObject> easyPatterns, List<GameObject> mediumPatterns, List<GameObject> hardPatterns)
     {
-        GameObject onTrackContainer = result.kit.GetOrCreateContainer("on_track_container");
+        GameObject onTrackContainer = result.kit.GetOrCreateContainer(Kit.ON_TRACK_CONTAINER_NAME);
         UnityUtil.DestroyAllChildren(onTrackContainer, true);
 
         List<GameObject> allPatterns;
@@ -419,7 +419,7 @@ public class EndlessMode : MonoBehaviour
         Kit.RebuildSplines(kit);
 
         kit.PerformSplineSubdivision(true);
-        kit.GetOrCreateContainer("spline_node_container").SetActive(false);
+        kit.GetOrCreateContainer(Kit.SPLINE_NODE_CONTAINER_NAME).SetActive(false);
 
         InitialiseStartLocatorForKit(kit, startLocator);
 

@@ -227,7 +227,7 @@ public class KitContainer : MonoBehaviour{
                         //-1 means the OnTrack object is not in this kit, continue searching
                         if (geometryIndex == -1) { continue; }
 
-                        GameObject onTrackContainer = potentialParent.GetOrCreateContainer("on_track_container");
+                        GameObject onTrackContainer = potentialParent.GetOrCreateContainer(Kit.ON_TRACK_CONTAINER_NAME);
                         data.onTrack.gameObject.transform.SetParent(onTrackContainer.transform, true);
 
                         potentialParent.onTrackVisibilities.Add(data);

@@ -45,7 +45,7 @@ public class LevelContainer : MonoBehaviour {
 
         Transform startLocator = startKit.GetFirstStartLocator();
 
-        GameObject splineNodeContainer = startKit.GetOrCreateContainer("spline_node_container");
+        GameObject splineNodeContainer = startKit.GetOrCreateContainer(Kit.SPLINE_NODE_CONTAINER_NAME);
 
         SplineNetworkNode best = null;
         float bestScore = float.MaxValue;
