@@ -400,7 +400,7 @@ public class EndlessMode : MonoBehaviour
 
     Kit CreateKit(GameObject kitContainer, GameObject kitPrefab, string startLocator, int repeat, bool mirrored)
     {
-        Kit kit = (GameObject.Instantiate(kitPrefab) as GameObject).GetComponent<Kit>();
+        Kit kit = GameObject.Instantiate(kitPrefab).GetComponent<Kit>();
 
         kit.gameObject.SetActive(false);
 

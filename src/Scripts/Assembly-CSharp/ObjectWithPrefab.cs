@@ -21,7 +21,7 @@ public class ObjectWithPrefab : MonoBehaviour {
         if (artPrefab == null) {
 			return;
         }
-		this.ChildPrefab = (GameObject) GameObject.Instantiate(artPrefab);
+		this.ChildPrefab = GameObject.Instantiate(artPrefab);
 		this.ChildPrefab.transform.parent = parentTrans;
 
 		// copy transform data

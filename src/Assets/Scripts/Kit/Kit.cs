@@ -302,7 +302,7 @@ public class Kit : MonoBehaviour
         for (int i = 0; i < repetitions; ++i)
         {
             GeometryInstance geometryInstance = new GeometryInstance();
-            geometryInstance.mesh = (GameObject)Instantiate(geometry);
+            geometryInstance.mesh = Instantiate(geometry);
             geometryInstance.localPosition = MathUtil.ExtractTranslation(ref currentMatrix);
             geometryInstance.localRotation = MathUtil.ExtractRotation(ref currentMatrix);
             geometryInstances.Add(geometryInstance);
@@ -1116,7 +1116,7 @@ public class Kit : MonoBehaviour
         List<SplineNetworkNode> chain = new List<SplineNetworkNode>();
         for (int i = 0; i < positions.Count; ++i)
         {
-            SplineNetworkNode node = (SplineNetworkNode)Instantiate(startNode);
+            SplineNetworkNode node = Instantiate(startNode);
             node.transform.SetParent(null, false);
             node.transform.position = positions[i];
             node.prev = null;
