@@ -734,12 +734,12 @@ public class Kit : MonoBehaviour
         GameObject container = GetOrCreateContainer(ON_TRACK_CONTAINER_NAME);
         if (container != null)
         {
-            foreach (var child in container.transform)
+            foreach (Transform child in container.transform)
             {
-                Vector3 pos = ((Transform)child).transform.localPosition;
-                Vector3 rot = ((Transform)child).transform.localEulerAngles;
-                ((Transform)child).transform.localPosition = new Vector3(-pos.x, pos.y, pos.z);
-                ((Transform)child).transform.localEulerAngles = new Vector3(rot.x, -rot.y, rot.z);
+                Vector3 pos = child.localPosition;
+                Vector3 rot = child.localEulerAngles;
+                child.localPosition = new Vector3(-pos.x, pos.y, pos.z);
+                child.localEulerAngles = new Vector3(rot.x, -rot.y, rot.z);
             }
         }
     }
