@@ -435,9 +435,9 @@ public class EndlessMode : MonoBehaviour
         return result;
     }
 
-    void CollectEndNodes(EndlessKitInstance kit, HashSet<EndlessKitInstance> endPoints, HashSet<EndlessKitInstance> visited, int maxDepth)
+    void CollectEndNodes(EndlessKitInstance kit, HashSet<EndlessKitInstance> endPoints, HashSet<EndlessKitInstance> visited, int depth)
     {
-        if (maxDepth > 4)
+        if (depth > 4)
         {
             return;
         }
@@ -462,7 +462,7 @@ public class EndlessMode : MonoBehaviour
             {
                 if (child != null)
                 {
-                    CollectEndNodes(child, endPoints, visited, maxDepth + 1);
+                    CollectEndNodes(child, endPoints, visited, depth + 1);
                 }
                 else
                 {
