@@ -225,11 +225,11 @@ public class FollowSpline : MonoBehaviour {
 				CurrentNode.next.transform.position, 
 				this.Progress);
 			
-			Vector3 it, ia;
-			if (MathUtil.LineLineIntersection(p, p + directionOrient, sideToNode, sideToNodeNext, out it, out ia)) {
-				if (Vector3.Magnitude(ia - p) <= this.MaxLaneChangeDistance && Mathf.Abs(ia[1] - p[1]) <= this.MaxLaneChangeHeightDifference) {
+			Vector3 pointAcross, pointOnSideLane;
+			if (MathUtil.LineLineIntersection(p, p + directionOrient, sideToNode, sideToNodeNext, out pointAcross, out pointOnSideLane)) {
+				if (Vector3.Magnitude(pointOnSideLane - p) <= this.MaxLaneChangeDistance && Mathf.Abs(pointOnSideLane[1] - p[1]) <= this.MaxLaneChangeHeightDifference) {
 					CurrentNode = CurrentNode.side[side];
-					this.Progress = Vector3.Magnitude(ia - sideToNode) /
+					this.Progress = Vector3.Magnitude(pointOnSideLane - sideToNode) /
 						Vector3.Magnitude(sideToNodeNext - sideToNode);
 					return true;
 				}
