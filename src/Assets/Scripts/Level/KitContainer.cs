@@ -41,7 +41,7 @@ public class KitContainer : MonoBehaviour{
 
     public void ResetLevel() {
         foreach (Kit kit in kits) {
-            EndlessModeInstantiatedOnTracks(kit);
+            DeactivateOnTracks(kit);
 
             foreach (Kit.GeometryInstance geometry in kit.geometryInstances) {
                 geometry.mesh.SetActive(false);
@@ -56,7 +56,7 @@ public class KitContainer : MonoBehaviour{
         lastGeometryIndexUsedForVisibilityCulling = -1;
     }
 
-    public void EndlessModeInstantiatedOnTracks(Kit kit) {
+    public void DeactivateOnTracks(Kit kit) {
         for (int i = 0; i < kit.onTrackVisibilities.Count; i++) {
             var onTrackVis = kit.onTrackVisibilities[i];
             onTrackVis.onTrack.gameObject.SetActive(false);

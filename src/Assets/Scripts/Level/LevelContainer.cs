@@ -70,7 +70,7 @@ public class LevelContainer : MonoBehaviour {
 		kit.isKitCulled = true;
 	}
 	public void EndlessModeInstantiatedOnTracks(Kit kit) {
-        kits.EndlessModeInstantiatedOnTracks(kit);
+        kits.DeactivateOnTracks(kit);
 	}
 
 	public void ResetLevel() {
