@@ -14,10 +14,10 @@ public class EnvironmentSwapping : MonoBehaviour{
 	}
 
 	public GameObject GetEnvironmentSpecificPrefab(GameObject prefab, LevelManager.Environments environment) {
-		bool replacmentFound = false;
+		bool replacementFound = false;
 
-		for (int i = 0; !replacmentFound && i < OnTrackArtMatches.Length; i++)
-			replacmentFound = OnTrackArtMatches[i].TryGetMatchFor(ref prefab, environment);
+		for (int i = 0; !replacementFound && i < OnTrackArtMatches.Length; i++)
+			replacementFound = OnTrackArtMatches[i].TryGetMatchFor(ref prefab, environment);
 
 		return prefab;
 	}
