@@ -116,7 +116,7 @@ public class GoalGroup
 		for (int i = 0; i < Goals.TotalActiveGoals; i++)
 		{
 			Goal currGoal = this.MyGoals[i];
-			if ((currGoal.Flags & 1u) != 0 && !currGoal.IsCompleted())
+			if ((currGoal.Flags & Goal.FLAG_NO_DAMAGE) != 0 && !currGoal.IsCompleted())
 			{
 				currGoal.GoalStarted();
 			}

@@ -107,16 +107,16 @@ public class GoalCSVReader
 			switch (flagsStr[i])
 			{
 				case "": break;
-				case "NoDamage": flags += 1u; break;
-				case "NoKills": flags += 2u; break;
-				case "NoCoins": flags += 4u; break;
-				case "PlayAsFreddie": flags += 8u; break;
-				case "PlayAsSeth": flags += 16u; break;
-				case "PlayAsSantanico": flags += 32u; break;
-				case "PlayAsRichie": flags += 64u; break;
-				case "PlayAsKate": flags += 128u; break;
-				case "PlayAsRegulator": flags += 256u; break;
-				case "OneRun": flags += 512u; break;
+				case "NoDamage": flags += Goal.FLAG_NO_DAMAGE; break;
+				case "NoKills": flags += Goal.FLAG_NO_KILLS; break;
+				case "NoCoins": flags += Goal.FLAG_NO_COINS; break;
+				case "PlayAsFreddie": flags += Goal.FLAG_USE_FREDDIE; break;
+				case "PlayAsSeth": flags += Goal.FLAG_USE_SETH; break;
+				case "PlayAsSantanico": flags += Goal.FLAG_USE_SANTANICO; break;
+				case "PlayAsRichie": flags += Goal.FLAG_USE_RICHIE; break;
+				case "PlayAsKate": flags += Goal.FLAG_USE_KATE; break;
+				case "PlayAsRegulator": flags += Goal.FLAG_USE_REGULATOR; break;
+				case "OneRun": flags += Goal.FLAG_ONE_RUN; break;
 				default: throw new UnityException("Unhandled flag '" + flagsStr[i] + "' in CSV row " + rowNo);
 			}
 		}
