@@ -8,7 +8,7 @@ public class FromDuskUIManager : MonoBehaviour {
 	public static FromDuskUIManager Instance;
 
 	// The render layer of the 3D UI
-	private const int UI3DLayer = 14;
+	private const int UI3DLayer = (int)Layers.UI3D;
 
 	// UI variables
 	[SerializeField]
