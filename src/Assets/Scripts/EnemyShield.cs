@@ -22,7 +22,7 @@ public class EnemyShield : MonoBehaviour {
 
   void Awake() {
     OriginalParentTrans = transform.parent;
-    var sparksObj = (GameObject) Instantiate(BulletSparksPrefab);
+    var sparksObj = Instantiate(BulletSparksPrefab);
     sparksObj.transform.parent = BulletSparksLocator;
     sparksObj.transform.localEulerAngles = sparksObj.transform.localPosition = Vector3.zero;
     BulletSparksPFX = sparksObj.GetComponent<ParticleSystem>();

@@ -130,7 +130,7 @@ public class LevelManager : MonoBehaviour
 
         // Instantiate the level
         GameObject levelPrefab = OTAManager.Instance.GetLevelPrefab(CurrentLevelInfo.LevelPrefabName);
-        GameObject newLevel = (GameObject)GameObject.Instantiate(levelPrefab);
+        GameObject newLevel = GameObject.Instantiate(levelPrefab);
         newLevel.transform.parent = transform;
         Transform trans = newLevel.transform;
         trans.localEulerAngles = trans.localPosition = Vector3.zero;

@@ -51,7 +51,7 @@ public class SkyboxController : MonoBehaviour
         }
 
         // Instantiate new skybox
-        GameObject skybox = (GameObject)Instantiate(skyboxPrefab);
+        GameObject skybox = Instantiate(skyboxPrefab);
         Utils.ParentAndResetTransform(skybox.transform, SkyboxSpawnParent);
         CurrentTuning = skybox.GetComponent<SkyboxTuning>();
         if (CurrentTuning == null)
