@@ -194,7 +194,7 @@ public class Goals
 
 
 
-	public static int GetObjectivesUntilAvailable(Weapon.WeaponNames character)
+	public static int GetObjectivesUntilAvailable(Weapon.WeaponNames weapon)
 	{
 		bool wrapped = false;
 
@@ -203,7 +203,7 @@ public class Goals
 		int sum = AllGoals[target].GetIncompleteGoals();
 
 		// Add all complete objectives from the next group until you get to one that unlocks the weapon
-		while (!AllGoals[target].DoesUnlock(character))
+		while (!AllGoals[target].DoesUnlock(weapon))
 		{
 			target++;
 			if (target == AllGoals.Count)
@@ -213,7 +213,7 @@ public class Goals
 			}
 			if (target == GoalGroupListIdx)
 			{
-				Debug.LogWarning("Could not find goal group that unlocks " + character);
+				Debug.LogWarning("Could not find goal group that unlocks " + weapon);
 				return 9999;
 			}
 			if (!wrapped)
