@@ -36,7 +36,7 @@ public class InGameCosts
     public static void ReadCosts()
     {
         _AllCostsFromCSV = new Dictionary<string, CostInfo>();
-        int numRows = System.Enum.GetValues(typeof(CSVPos)).Length;
+        int numColumns = System.Enum.GetValues(typeof(CSVPos)).Length;
 
         // Read the CSV file
         string contents = OTAManager.Instance.LoadDesignCSVFile("InGameCosts");
@@ -50,9 +50,9 @@ public class InGameCosts
             }
 
             string[] splits = line.Split(',');
-            if (splits.Length != numRows)
+            if (splits.Length != numColumns)
             {
-                Debug.LogError("CSV row " + i + ": Incorrect number of columns (has " + splits.Length + ", expected " + numRows);
+                Debug.LogError("CSV row " + i + ": Incorrect number of columns (has " + splits.Length + ", expected " + numColumns);
                 continue;
             }
 
