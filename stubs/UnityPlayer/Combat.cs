@@ -9,9 +9,9 @@ public static class Combat
 {
 	// Layers the player's raycasts look at: CollideWithPlayer (collision, platforms, running shots), Shootable (collision,
 	// running shots), Pickups (collision only)
-	public const int LayerCollideWithPlayer = 9;
-	public const int LayerShootable = 13;
-	public const int LayerPickups = 15;
+	public const int LayerCollideWithPlayer = (int)Layers.CollideWithPlayer;
+	public const int LayerShootable = (int)Layers.Shootable;
+	public const int LayerPickups = (int)Layers.Pickups;
 
 	// ---------------------------------------------------------------- scene-side prefabs (GameSettings' inspector)
 

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public static class Interactions
 {
 	// Layer 13 (Shootable): the cover tap raycast (layers 9 and 13) hits it
-	public const int LayerShootable = 13;
+	public const int LayerShootable = (int)Layers.Shootable;
 
 	// How long a HUD gesture indicator takes to appear before its swipe (or tap) period starts, in real seconds
 	public const float GestureAppearTime = 0.4f;

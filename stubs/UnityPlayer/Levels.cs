@@ -14,7 +14,7 @@ public static class Levels
 	public const string EndLocator = "KitEnd_01";
 
 	// Layer 9 (CollideWithPlayer): the player's collision raycasts hit it
-	public const int LayerCollideWithPlayer = 9;
+	public const int LayerCollideWithPlayer = (int)Layers.CollideWithPlayer;
 
 	// The environments bundle's level prefabs by name (with or without ".prefab"); null if unknown.
 	public static GameObject Provide(string name)
