@@ -34,7 +34,7 @@ public static class Levels
 
 	// ---------------------------------------------------------------- on-track patterns (EndlessMode, per difficulty)
 	// Each list holds pattern prefabs: a root whose children are OnTracks placed in kit space (Pattern, Place).
-	// EndlessMode picks one at random for every kit it spawns. Other jobs add their patterns to these lists.
+	// EndlessMode picks one at random for every kit it spawns.
 
 	public static List<GameObject> IntroPatterns()
 	{
