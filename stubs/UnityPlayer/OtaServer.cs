@@ -91,7 +91,7 @@ public class OtaServer
 
 	private static byte[] AssetList(IEnumerable<string> names)
 	{
-		return Zip(new Dictionary<string, byte[]> { { "assets.txt", Encoding.UTF8.GetBytes(string.Join("\n", names) + "\n") } });
+		return Zip(new Dictionary<string, byte[]> { { UnityEngine.AssetBundle.PrefabListEntry, Encoding.UTF8.GetBytes(string.Join("\n", names) + "\n") } });
 	}
 
 	private static byte[] Zip(Dictionary<string, byte[]> entries)
