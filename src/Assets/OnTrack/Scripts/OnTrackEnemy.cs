@@ -186,7 +186,7 @@ public class OnTrackEnemy : OnTrack
 			}
 		}
 
-		MeleeCollider = Instantiate(GameSettings.Instance.EnemyMeleeColliderPrefab) as GameObject;
+		MeleeCollider = Instantiate(GameSettings.Instance.EnemyMeleeColliderPrefab);
 		Utils.ParentAndResetTransform(MeleeCollider.transform, MyTrans);
 
 		SetState(States.Idle);

@@ -20,7 +20,7 @@ public class PFXContainerList : MonoBehaviour
 		Instances = new GameObject[EntriesDeath.Length];
 		for (int i = 0; i < Instances.Length; i++)
 		{
-			Instances[i] = (GameObject)Instantiate(EntriesDeath[i]);
+			Instances[i] = Instantiate(EntriesDeath[i]);
 			Instances[i].transform.SetParent(owner, false);
 			Instances[i].SetActive(false);
 		}

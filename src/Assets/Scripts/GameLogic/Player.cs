@@ -666,13 +666,13 @@ public class Player : MonoBehaviour
 
 		GameObject thirdPerson, firstPerson;
 		OTAManager.Instance.GetCharacterPrefabs (CurrentCharacter.ToString (), out thirdPerson, out firstPerson);
-		ThirdPersonChild = (GameObject)Instantiate (thirdPerson);
+		ThirdPersonChild = Instantiate (thirdPerson);
 		Utils.ParentAndResetTransform (ThirdPersonChild.transform, ArtTrans);
 		AnimatorThirdPerson = ThirdPersonChild.GetComponent<Animator> ();
 		if (AnimatorThirdPerson == null) {
 			throw new UnityException ("Could not find Animator component (for third person rig) on object " + ThirdPersonChild.name);
 		}
-		FirstPersonChild = (GameObject)Instantiate (firstPerson);
+		FirstPersonChild = Instantiate (firstPerson);
 		Utils.ParentAndResetTransform (FirstPersonChild.transform, ArtTrans);
 		var fpArt = FirstPersonChild.GetComponent<FirstPersonArtController> ();
 		if (fpArt == null) {
@@ -887,14 +887,14 @@ public class Player : MonoBehaviour
 	private void CreateWeaponMelee(Weapon.WeaponNames weapon)
 	{
 		// Create HUD object
-		var weaponObj0 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+		var weaponObj0 = Instantiate(WeaponPrefabs[(int)weapon]);
 		var weapon0 = weaponObj0.GetComponent<WeaponMelee>();
 		if (weapon0 == null) {
 			throw new UnityException("Could not find WeaponMelee script attached to " + weaponObj0);
 		}
 
 		// Create in-game object, and assign it to HUD's weapon model
-		var weaponObj1 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+		var weaponObj1 = Instantiate(WeaponPrefabs[(int)weapon]);
 		var weapon1 = weaponObj1.GetComponent<WeaponMelee>();
 		if (weapon1 == null)
 		{
@@ -917,7 +917,7 @@ public class Player : MonoBehaviour
 		var hand = GameSettings.Instance.GetWeaponInfo(weapon).Hand;
 		if (hand == WeaponInfo.Hands.Left || hand == WeaponInfo.Hands.OneInEachHand)
 		{
-			var weaponObj0 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+			var weaponObj0 = Instantiate(WeaponPrefabs[(int)weapon]);
 			var weapon0 = weaponObj0.GetComponent<WeaponRanged>();
 			if (weapon0 == null)
 			{
@@ -925,7 +925,7 @@ public class Player : MonoBehaviour
 			}
 
 			// Create in-game object, and assign it to HUD's weapon model
-			var weaponObj2 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+			var weaponObj2 = Instantiate(WeaponPrefabs[(int)weapon]);
 			var weapon2 = weaponObj2.GetComponent<WeaponRanged>();
 			if (weapon2 == null)
 			{
@@ -943,7 +943,7 @@ public class Player : MonoBehaviour
 		if (hand == WeaponInfo.Hands.Right || hand == WeaponInfo.Hands.OneInEachHand)
 		{
 			// Create HUD object
-			var weaponObj1 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+			var weaponObj1 = Instantiate(WeaponPrefabs[(int)weapon]);
 			var weapon1 = weaponObj1.GetComponent<WeaponRanged>();
 			if (weapon1 == null)
 			{
@@ -951,7 +951,7 @@ public class Player : MonoBehaviour
 			}
 
 			// Create in-game object, and assign it to HUD's weapon model
-			var weaponObj3 = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+			var weaponObj3 = Instantiate(WeaponPrefabs[(int)weapon]);
 			var weapon3 = weaponObj3.GetComponent<WeaponRanged>();
 			if (weapon3 == null)
 			{
@@ -971,7 +971,7 @@ public class Player : MonoBehaviour
 
 	private void CreateWeaponSpecial(Weapon.WeaponNames weapon)
 	{
-		var weaponObj = (GameObject)Instantiate(WeaponPrefabs[(int)weapon]);
+		var weaponObj = Instantiate(WeaponPrefabs[(int)weapon]);
 		CurrentWeaponSpecial = weaponObj.GetComponent<WeaponSpecial>();
 		Utils.ParentAndResetTransform(CurrentWeaponSpecial.transform,
 									  GetWeaponLocator(FirstPersonChild, GameSettings.Instance.GetWeaponInfo(weapon).Hand == WeaponInfo.Hands.Left));
@@ -999,7 +999,7 @@ public class Player : MonoBehaviour
 
 	private void SetupNonEnemyShootPFX()
 	{
-		var obj = (GameObject)Instantiate(ShootNonEnemyPFXPrefab);
+		var obj = Instantiate(ShootNonEnemyPFXPrefab);
 		obj.transform.parent = ArtTrans;
 		ShootNonEnemyPFX = obj.GetComponent<ParticleSystem>();
 	}
@@ -1830,7 +1830,7 @@ public class Player : MonoBehaviour
 
 	private void SetupAttackSlash()
 	{
-		var slash = (GameObject)Instantiate (AttackSlashPrefab);
+		var slash = Instantiate (AttackSlashPrefab);
 		slash.transform.parent = ArtTrans;
 		SlashAnimator = slash.GetComponent<Animator> ();
 	}
@@ -3296,7 +3296,7 @@ public class Player : MonoBehaviour
 	private void ShowCoverExitIndicator()
 	{
 		if (CoverSwipeToExitScript == null) {
-			var obj = (GameObject)Instantiate(GameSettings.Instance.CoverSwipeToExitPrefab);
+			var obj = Instantiate(GameSettings.Instance.CoverSwipeToExitPrefab);
 			CoverSwipeToExitScript = obj.GetComponent<SwipeToExitCover>();
 			if (CoverSwipeToExitScript == null)
 			{

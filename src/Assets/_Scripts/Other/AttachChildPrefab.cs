@@ -11,7 +11,7 @@ public class AttachChildPrefab : MonoBehaviour
 
     void Awake()
     {
-        GameObject child = Instantiate(ChildPrefab) as GameObject;
+        GameObject child = Instantiate(ChildPrefab);
         Utils.ParentAndResetTransform(child.transform, WhereToAttach);
     }
 }
